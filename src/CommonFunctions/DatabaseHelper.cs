@@ -4,6 +4,7 @@ using System.Data;
 using Android.Database;
 using Android.Database.Sqlite;
 using Android.Runtime;
+using static CommonFunctions.CommonFunctions;
 
 namespace CommonFunctions
 {
