@@ -12,7 +12,7 @@ namespace Example
 {
     /// <summary>
     /// Plays the app's part: runs one calculation on a rate-table database and prints the result.
-    /// Usage: DATABASE CALCULATION_TYPE POLICY_JSON
+    /// Usage: DATABASE CALCULATION_TYPE POLICY_JSON [MATURITY_TYPE]
     /// </summary>
     public class Program : IOnCalcualtionSuccess, IOnCalculationFailed
     {
@@ -20,13 +20,15 @@ namespace Example
         {
             if (Args.Length < 3)
             {
-                Console.Error.WriteLine("Usage: DATABASE CALCULATION_TYPE POLICY_JSON");
+                Console.Error.WriteLine("Usage: DATABASE CALCULATION_TYPE POLICY_JSON [MATURITY_TYPE]");
                 return 2;
             }
 
             Program Listener = new Program();
             CommonFunctions.CommonFunctions Calculator = new CommonFunctions.CommonFunctions(Listener, Listener);
             Calculator.SetCalculationType(Enum.Parse<CalculationType>(Args[1]));
+            if (Args.Length > 3)
+                Calculator.SetMaturityCalculationType(Enum.Parse<MaturityType>(Args[3]));
             Calculator.SetPolicyData(JsonConvert.DeserializeObject<PolicyData>(Args[2]));
             Calculator.SetDatabaseConnection(SQLiteDatabase.OpenDatabase(Args[0], null, 0));
             Calculator.Calculate();

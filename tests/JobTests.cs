@@ -175,5 +175,35 @@ namespace CommonFunction.Tests
             Assert.Equal("15000", App.Extra("SurrenderAmount"));
             Assert.Equal("13500", App.Extra("LoanVal"));
         }
+
+        [Fact]
+        public void AnnuityOfADeferredPlanFallsAfterTheDefermentAndOneModeInterval()
+        {
+            using Harness App = new Harness();
+            App.Run(CalculationType.Annuity, new PolicyData
+            {
+                PolicyPlan = "850", PolicyTerm = 10, PolicyCom = "2020-02-15", AnnuityMode = "Q", AnnuityAmount = 12345.6
+            });
+            Assert.Equal("2030-05-15", App.Extra("AnnuityDate"));
+            Assert.Equal("12346", App.Extra("AnnuityAmount"));
+        }
+
+        [Fact]
+        public void RiskCoverAddsTheLatestBonusForTheYearsPaid()
+        {
+            using Harness App = new Harness(
+                "INSERT INTO NEWBONUS VALUES ('814', 2020, '16', '25', 0, 9999999, 48, 45)",
+                "INSERT INTO NewFinalBonus (Plans, FromTerm, ToTerm, FAB1, FAB2, FAB3, FAB4) VALUES ('814', 15, 25, 5, 10, 20, 30)");
+            App.Run(CalculationType.RiskCover, new PolicyData
+            {
+                PolicyPlan = "814", PolicyMode = "Y", PolicyTerm = 20, PolicyPayingTerm = 20, PolicySum = 200000,
+                PolicyAge = "30", PolicyCom = "2015-04-01", PolicyNextDue = "2020-04-01"
+            });
+            // Five years paid at the 2020 rate of 45 a thousand; final addition 30 a thousand.
+            Assert.Equal("200000", App.Extra("BasicAmount"));
+            Assert.Equal("45000", App.Extra("TotalBonus"));
+            Assert.Equal("6000", App.Extra("FinalAdditionBonus"));
+            Assert.Equal("0", App.Extra("LoyaltyAddition"));
+        }
     }
 }

@@ -48,6 +48,10 @@ namespace CommonFunctions
          */
         public void SetCalculationType(CalculationType Type) => this.ICalculationType = Type;
 
+        /* Maturity Is Calculated As MaturityAmount Unless MaturitySumAssured Is Set Here
+         */
+        public void SetMaturityCalculationType(MaturityType Type) => this.IMaturityType = Type;
+
         /* IMPORTANT : SetPolicyData(new PolicyData{}) must be second execuated method 
          * Calculated Values will be returned in ResultIntent
          */
@@ -4645,8 +4649,8 @@ namespace CommonFunctions
         }
 
         /// <summary>
-        /// Works out the risk figures per plan into locals only. No result intent is built or sent,
-        /// so on success no listener is called.
+        /// Works out the risk figures per plan and reports the cover, bonus, final addition bonus
+        /// and loyalty addition.
         /// </summary>
         private void CalculateRiskCover()
         {
@@ -5094,13 +5098,19 @@ namespace CommonFunctions
                         break;
                 }
 
-
+                ResultIntent = new Intent();
+                ResultIntent.PutExtra("BasicAmount", PolicySum.ToString());
+                ResultIntent.PutExtra("TotalBonus", TotalSum.ToString());
+                ResultIntent.PutExtra("FinalAdditionBonus", DSum.ToString());
+                ResultIntent.PutExtra("LoyaltyAddition", Temp.ToString());
+                if (CalcualtionSuccess != null)
+                    CalcualtionSuccess.OnCalcualtionSuccess(ICalculationType, ResultIntent);
             }
             catch (Exception Exx)
             {
                 IsError = true;
                 ExceptionMessage = Exx.Message;
-                LogError("CalculateAnnuityException", Newtonsoft.Json.JsonConvert.SerializeObject(IPolicyData), Exx.ToString());
+                LogError("CalculateRiskCoverException", Newtonsoft.Json.JsonConvert.SerializeObject(IPolicyData), Exx.ToString());
                 if (CalculationFailed != null)
                     CalculationFailed.OnCalculationFailed(ExceptionMessage);
             }
@@ -5270,10 +5280,10 @@ namespace CommonFunctions
             public string PremiumEndDate { get; set; }
             public string PolicyStatusDesc { get; set; }
             public string CalculationDate { get; set; }
-            public string AnnuityMode { get => AnnuityModeValue; }
-            public double AnnuityAmount { get => AnnuityAmountValue; }
-            public bool RevivalCampaignDateVerificationRequired { get => RevivalCampaignDateVerification; }
-            public bool RetrieveBonusInformationIfLoanOrSurrenderIsNotAvailable { get => RetrieveBonusInformation; }
+            public string AnnuityMode { get => AnnuityModeValue; set => AnnuityModeValue = value; }
+            public double AnnuityAmount { get => AnnuityAmountValue; set => AnnuityAmountValue = value; }
+            public bool RevivalCampaignDateVerificationRequired { get => RevivalCampaignDateVerification; set => RevivalCampaignDateVerification = value; }
+            public bool RetrieveBonusInformationIfLoanOrSurrenderIsNotAvailable { get => RetrieveBonusInformation; set => RetrieveBonusInformation = value; }
             /// <summary>
             /// Defaults to option 1 (A), so plans needing an option get A unless set to 0 or out of
             /// range.
