@@ -1,3 +1,4 @@
+using System.Linq;
 using Xunit;
 using static CommonFunctions.CommonFunctions;
 
@@ -18,7 +19,84 @@ namespace CommonFunction.Tests
             Calculator.Calculate();
             Assert.StartsWith("Pass A Valid Database Connection", App.Failure);
             Assert.Equal(1, App.Failures);
+
+            Calculator = App.Calculator();
+            Calculator.SetPolicyData(new PolicyData { PolicyPlan = "814" });
+            Calculator.SetDatabaseConnection(App.Database);
+            Calculator.Calculate();
+            Assert.StartsWith("Please Provide Calculation Type", App.Failure);
+            Assert.Equal(2, App.Failures);
             Assert.Equal(0, App.Successes);
+        }
+
+        [Fact]
+        public void SurvivalSchedulesFillEveryEntry()
+        {
+            using Harness App = new Harness(
+                "INSERT INTO GIB VALUES ('A', '10', '5', 10)",
+                "INSERT INTO GTB VALUES ('A', '30', '10', '5', 20)");
+            // Plan 152: 10 % of the sum every 5 years up to age 100.
+            var Result = App.Run(CalculationType.SurvaivalBenefit, new PolicyData
+            {
+                PolicyPlan = "152", PolicyMode = "Y", PolicyTerm = 60, PolicySum = 100000, PolicyAge = "40",
+                PolicyCom = "2000-01-01"
+            });
+            Assert.Equal(Enumerable.Repeat(10000.0, 12), Result.GetDoubleArrayExtra("SurvivalBenefitAmount"));
+            Assert.Equal(Enumerable.Range(1, 12).Select(Step => $"{2000 + 5 * Step}-01-01"), Result.GetStringArrayExtra("SurvivalBenefitDueDate"));
+
+            // Plan 865: one income of 10 premiums a paying year; the last adds the terminal 20.
+            Result = App.Run(CalculationType.SurvaivalBenefit, new PolicyData
+            {
+                PolicyPlan = "865", PolicyMode = "Y", PolicyTerm = 10, PolicyPayingTerm = 5, PolicySum = 500000,
+                PolicyBasicPremium = 10000, PolicyAge = "30", PolicyCom = "2020-01-01", SurvivalOption = 1
+            });
+            Assert.Equal(new[] { 1, 2, 3, 4, 5 }, Result.GetIntArrayExtra("SurvivalBenefitTerm"));
+            Assert.Equal(new[] { 100000.0, 100000, 100000, 100000, 300000 }, Result.GetDoubleArrayExtra("SurvivalBenefitAmount"));
+            Assert.Equal("2034-01-01", Result.GetStringArrayExtra("SurvivalBenefitDueDate")[4]);
+        }
+
+        [Theory]
+        [InlineData("178")]
+        [InlineData("871")]
+        public void SurvivalBenefitAsksForTheAgeWhereThePlanNeedsIt(string Plan)
+        {
+            using Harness App = new Harness();
+            App.Run(CalculationType.SurvaivalBenefit, new PolicyData
+            {
+                PolicyPlan = Plan, PolicyMode = "Y", PolicyTerm = 20, PolicyPayingTerm = 10, PolicySum = 100000,
+                PolicyCom = "2020-01-01"
+            });
+            Assert.Equal("Age Of Policy Holder Is Required To Calculate Survival Benefit In This Plan.", App.Failure);
+            Assert.Equal(0, App.Successes);
+        }
+
+        [Fact]
+        public void SingleModeCommissionIsReportedOnce()
+        {
+            using Harness App = new Harness("INSERT INTO COMMRATE (PLAN, SingleMode) VALUES ('814', 2)");
+            var Result = App.Run(CalculationType.CommissionBenefit, new PolicyData
+            {
+                PolicyPlan = "814", PolicyMode = "S", PolicyPayingTerm = 1, PolicySum = 100000, PolicyBasicPremium = 100000,
+                PolicyCom = "2020-01-10"
+            });
+            Assert.Equal(1, App.Successes);
+            var Commission = Assert.Single(Result.Extras.GetParcelableArrayList("CommissionBundle"));
+            Assert.Equal(2000, ((CommisionSerializecs)Commission).Comms.SingleComm);
+        }
+
+        [Fact]
+        public void RevivalInsideTheGracePeriodTakesADayFirstDueDate()
+        {
+            using Harness App = new Harness("INSERT INTO PLANS (PLAN_NO, PLAN_TYPE, STAX) VALUES ('814', 'Endowment', '4.5/2.25')");
+            App.Run(CalculationType.Revival, new PolicyData
+            {
+                PolicyPlan = "814", PolicyMode = "Y", PolicyTerm = 20, PolicyPayingTerm = 20, PolicyBasicPremium = 10000,
+                PolicyCom = "2023-01-10", PolicyNextDue = "10/01/2024", CalculationDate = "2024-01-20"
+            });
+            // 30 days' grace for yearly premiums, reported one day short.
+            Assert.Equal("08-02-2024", App.Extra("ValidUpto"));
+            Assert.Equal("0", App.Extra("LateFee"));
+            Assert.Equal("10225", App.Extra("TotalPremiumDue"));
         }
 
         [Fact]

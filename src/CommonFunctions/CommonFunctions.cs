@@ -146,8 +146,6 @@ namespace CommonFunctions
         public void Calculate()
         {
             // Fires when SetCalculationType was never called, because ICalculationType is then 0.
-            // This block is not chained with else, so the checks below still run after the failure
-            // is reported.
             if (!EnumValidation(this, ICalculationType))
             {
                 IsError = true;
@@ -157,9 +155,7 @@ namespace CommonFunctions
                     CalculationFailed.OnCalculationFailed(ExceptionMessage);
             }
 
-            // Starts a new if/else chain. A missing calculation type is reported above, yet the
-            // policy, database and dispatch branches can still run afterwards.
-            if (!EnumValidation(this, IMaturityType))
+            else if (!EnumValidation(this, IMaturityType))
             {
                 IsError = true;
                 ExceptionMessage = "Please Provide Maturity Calculation Type Using 'SetMaturityCalculationType(MaturityType Type)'.";
@@ -736,15 +732,14 @@ namespace CommonFunctions
                     // rounded to a whole amount.
                     double GTB = Math.Round(IOcr.PolicyBasicPremium * GTBValue);
 
-                    // Terminal - 1 entries. Index runs only up to Terminal - 2, so Count never
-                    // reaches Terminal here and GTB is never added in this schedule.
-                    Terms = new int[Terminal - 1];
-                    DueDates = new DateTime[Terminal - 1];
-                    SumAmounts = new double[Terminal - 1];
+                    // Terminal entries; the last holds the final year with GTB added.
+                    Terms = new int[Terminal];
+                    DueDates = new DateTime[Terminal];
+                    SumAmounts = new double[Terminal];
                     // Income starts one policy term after commencement and then steps yearly.
                     DateTime TempDate = CalendarDate.AddYears((int)PolicyTerm);
                     double FinalCumulativeValue = 0;
-                    for (int index = 0; index < Terminal - 1; index++)
+                    for (int index = 0; index < Terminal; index++)
                     {
                         Terms[index] = Count;
                         DueDates[index] = TempDate.AddYears(index);
@@ -853,9 +848,7 @@ namespace CommonFunctions
                     if (string.IsNullOrEmpty(IOcr.PolicyAge))
                     {
                         IsError = true;
-                        // Reuses the option message even though the missing value here is
-                        // PolicyAge.
-                        ExceptionMessage = "Policy Benefit Option Must Be Selected.";
+                        ExceptionMessage = "Age Of Policy Holder Is Required To Calculate Survival Benefit In This Plan.";
                         if (CalculationFailed != null)
                             CalculationFailed.OnCalculationFailed(ExceptionMessage);
                         return;
@@ -1149,14 +1142,13 @@ namespace CommonFunctions
                                     return;
                                 }
                                 Index = 0;
-                                // Cycle is (100 - Age) / 5, but the loop counts i up to Cycle in
-                                // steps of 5, so few entries are filled. Example: age 40 gives
-                                // Cycle 12 and entries only at i = 5 and 10.
+                                // One entry every 5 years up to age 100. Example: age 40 gives
+                                // Cycle 12, at years 5, 10, ..., 60.
                                 Cycle = (int)((100 - Age) / 5);
                                 Terms = new int[Cycle];
                                 SumAmounts = new double[Terms.Length];
                                 DueDates = new DateTime[Terms.Length];
-                                for (int i = 5; i < Cycle; i = i + 5)
+                                for (int i = 5; i <= 100 - Age; i = i + 5)
                                 {
                                     if (Index >= Terms.Length)
                                         break;
@@ -1182,9 +1174,7 @@ namespace CommonFunctions
                                 break;
 
                             case "178":
-                                // Age is never negative, so this always takes the first branch,
-                                // including when Age is 0.
-                                if (Age >= 0)
+                                if (Age > 0)
                                 {
                                     // A single-premium paying term is treated as 10 years for this
                                     // plan.
@@ -1393,7 +1383,7 @@ namespace CommonFunctions
                 Bundle CommissionBundle = new Bundle();
                 IList<IParcelable> Commissions = new List<IParcelable>();
                 // Produces one entry per billing date. Single mode reports after the first entry
-                // and then breaks out.
+                // and returns.
                 while (BillDate <= EndDate)
                 {
                     Commission IComm = new Commission { FirstComm = 0, SecondComm = 0, ThirdComm = 0, SubComm = 0, BonusComm = 0, SingleComm = 0 };
@@ -1415,7 +1405,7 @@ namespace CommonFunctions
                         if (CalcualtionSuccess != null)
                             CalcualtionSuccess.OnCalcualtionSuccess(CalculationType.CommissionBenefit, ResultIntent);
 
-                        break;
+                        return;
                     }
                     else
                     {
@@ -2017,11 +2007,15 @@ namespace CommonFunctions
                     else
                         TotalPremium = Math.Round(PolicyPremium, 0);
 
-                    // The grace window applies only when PolicyNextDue is in yyyy-MM-dd form.
-                    // Otherwise ValidTills stays at its default.
+                    // The quote stays valid to the end of the grace window after the due date.
                     int Cap = PolicyMode == "M" || PolicyMode == "E" ? 15 : 30;
                     DateTime DueDate;
                     if (DateTime.TryParseExact(IOcr.PolicyNextDue, "yyyy'-'MM'-'dd",
+                                                    System.Globalization.CultureInfo.InvariantCulture, DateTimeStyles.None, out DueDate))
+                    {
+                        ValidTills = DueDate.AddDays(Cap);
+                    }
+                    else if (DateTime.TryParseExact(IOcr.PolicyNextDue, "dd'/'MM'/'yyyy",
                                                     System.Globalization.CultureInfo.InvariantCulture, DateTimeStyles.None, out DueDate))
                     {
                         ValidTills = DueDate.AddDays(Cap);
