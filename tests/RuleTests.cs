@@ -100,6 +100,71 @@ namespace CommonFunction.Tests
         }
 
         [Fact]
+        public void MaturityPlansScaleAndAddAsTheirSiblings()
+        {
+            using Harness App = new Harness(
+                "INSERT INTO LOYALTY (PLAN, FROMTERM, TOTERM, RATEPERTHOSANDS) VALUES ('166', 5, 5, 50)",
+                "INSERT INTO NEWBONUS VALUES ('WL', 2000, '0', '0', 0, 9999999, 60, 55)",
+                "INSERT INTO NEWBONUS VALUES ('WL', 2020, '0', '0', 0, 9999999, 75, 70)",
+                "INSERT INTO Rates (PLAN, AGE, TERM, SUM) VALUES ('199', '30', '10', 1200)");
+            PolicyData Policy(string Plan, double Term) => new PolicyData
+            {
+                PolicyPlan = Plan, PolicyMode = "Y", PolicyTerm = Term, PolicyPayingTerm = Term, PolicySum = 100000,
+                PolicyBasicPremium = 200000, PolicyAge = "30", PolicyCom = "2000-05-01"
+            };
+
+            // Plan 160 pays 60 % of the sum for a 15-year term, with 50 a thousand a year added.
+            App.Run(CalculationType.Maturity, Policy("160", 15));
+            Assert.Equal("60000", App.Extra("BasicAmount"));
+            Assert.Equal("135000", App.Extra("MaturityAmount"));
+
+            // Plan 166 compounds 40 a thousand for 5 years (21665.24) and adds loyalty 50 a thousand.
+            App.Run(CalculationType.Maturity, Policy("166", 5));
+            Assert.Equal("5000", App.Extra("LoyaltyAddition"));
+            Assert.Equal(126665.24, double.Parse(App.Extra("MaturityAmount")), 6);
+
+            // Whole life runs to age 80: 30 years past 2020 at 70 a thousand.
+            App.Run(CalculationType.Maturity, Policy("2", 20));
+            Assert.Equal("210000", App.Extra("InterimBonus"));
+            Assert.Equal("316000", App.Extra("MaturityAmount"));
+
+            // Plan 199 above 100000 of premium loads the rate by 8.5 %: 200 x 1302.
+            App.Run(CalculationType.Maturity, Policy("199", 10));
+            Assert.Equal("260400", App.Extra("MaturityAmount"));
+        }
+
+        [Fact]
+        public void LoanSurrenderCountsEachGuaranteedAdditionBlockFromItsStart()
+        {
+            using Harness App = new Harness();
+            PolicyData Policy(string Due) => new PolicyData
+            {
+                PolicyPlan = "863", PolicyMode = "Y", PolicyTerm = 40, PolicyPayingTerm = 40, PolicySum = 100000,
+                PolicyBasicPremium = 5000, PolicyAge = "30", PolicyCom = "2000-01-01", PolicyNextDue = Due, CalculationDate = Due
+            };
+            // 25 years: paid-up 25/40 of the sum, 15 years at 50 and 5 at 55 a thousand.
+            App.Run(CalculationType.LoanSurrender, Policy("2025-01-01"));
+            Assert.Equal("165000", App.Extra("SurrenderAmount"));
+
+            // 35 years: paid-up 35/40, 15 years at 50, 10 at 55 and 5 at 60.
+            App.Run(CalculationType.LoanSurrender, Policy("2035-01-01"));
+            Assert.Equal("247500", App.Extra("SurrenderAmount"));
+        }
+
+        [Fact]
+        public void RiskCoverOfPlan165ReadsTheSumFactorForTheYearsPaid()
+        {
+            using Harness App = new Harness("INSERT INTO SUR165 VALUES ('5', '30', 1000)");
+            App.Run(CalculationType.RiskCover, new PolicyData
+            {
+                PolicyPlan = "165", PolicyMode = "Y", PolicyTerm = 20, PolicyPayingTerm = 20, PolicySum = 100000,
+                PolicyAge = "30", PolicyCom = "2015-01-01", PolicyNextDue = "2020-01-01"
+            });
+            // 400 a month, times a factor of 1000 per 100.
+            Assert.Equal("4000", App.Extra("BasicAmount"));
+        }
+
+        [Fact]
         public void RevivalRebateHonoursValidTillWhenVerificationIsAsked()
         {
             using Harness App = new Harness(

@@ -2194,9 +2194,9 @@ namespace CommonFunctions
                         Rate1 = IHelper.GetNewBonusRate(CalendarDate, Plan,
                                     Xplan == 149 ? PolicyPT : PolicyTerm, PolicySum);
                         MinValue = IHelper.MaxYearInBonus(Plan);
-                        if (Plan == "WL" && Age == 0)
+                        if (Plan == "WL" && Age != 0)
                             Duration = 80 - Age;
-                        else if (Plan == "WL" && Age != 0)
+                        else if (Plan == "WL" && Age == 0)
                             Duration = PolicyTerm;
                         else if (Plan == "JR")
                         {
@@ -2798,8 +2798,7 @@ namespace CommonFunctions
 
                         case 160:
                             IMaturity.GA = 50 * ((IMaturity.Amount) / 1000) * PolicyTerm;
-                            // This multiplies by 60 (not 60%) or by 0.
-                            IMaturity.Amount *= (PolicyTerm == 15 ? 60 : 0);
+                            IMaturity.Amount *= (PolicyTerm == 15 ? 60 : 0) / 100.0;
                             IMaturity.MatAmount = IMaturity.Amount + IMaturity.GA;
                             break;
 
@@ -2852,8 +2851,7 @@ namespace CommonFunctions
                                 }
                             }
                             IMaturity.LA = Loyalty(Xplan, PolicyTerm, PolicySum);
-                            // The loyalty value is computed but left out of the maturity amount.
-                            IMaturity.MatAmount = IMaturity.Amount + IMaturity.GA;
+                            IMaturity.MatAmount = IMaturity.Amount + IMaturity.GA + IMaturity.LA;
                             break;
 
                         case 171:
@@ -4283,14 +4281,14 @@ namespace CommonFunctions
                                 }
                                 if (IDiffValue.Years > 20)
                                 {
-                                    double M = IDiffValue.Years - 5;
+                                    double M = IDiffValue.Years - 20;
                                     if (M > 10)
                                         M = 10;
                                     Temp += (55 * M * (PolicySum / 1000));
                                 }
                                 if (IDiffValue.Years > 30)
                                 {
-                                    double M = IDiffValue.Years - 5;
+                                    double M = IDiffValue.Years - 30;
                                     if (M > 10)
                                         M = 10;
                                     Temp += (60 * M * (PolicySum / 1000));
@@ -4871,9 +4869,7 @@ namespace CommonFunctions
                         break;
 
                     case "165":
-                        // Counts is a class field set only by the loan/surrender run, so this
-                        // lookup uses whatever that run left.
-                        double SAA = Convert.ToDouble(IHelper.DFirst("SUMFACTOR", "SUR165", "TERM = '" + Counts.ToString() + "' AND AGE = '" + Age + "'"));
+                        double SAA = Convert.ToDouble(IHelper.DFirst("SUMFACTOR", "SUR165", "TERM = '" + PDifference.ToString() + "' AND AGE = '" + Age + "'"));
                         double BAA = PolicySum / 250;
                         PolicySum = ((BAA) / 100) * SAA;
                         Temp = IHelper.CalcLoyality(PolicyTerm, PolicySum, 165, BAA * 12);

@@ -1132,7 +1132,7 @@ namespace CommonFunctions
                             }
                         }
                     }
-                    else if (Premium >= 1000000)
+                    else if (Premium >= 100000)
                     {
                         if (Double.TryParse(c.GetString(c.GetColumnIndex("SUM")), out double RateRet))
                         {
