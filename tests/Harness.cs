@@ -32,6 +32,7 @@ namespace CommonFunction.Tests
 
         public Intent Run(CalculationType Type, PolicyData Data)
         {
+            Result = null;
             CommonFunctions.CommonFunctions Calculator = this.Calculator();
             Calculator.SetCalculationType(Type);
             Calculator.SetPolicyData(Data);
