@@ -25,8 +25,6 @@ namespace Android.Database.Sqlite
 {
     public class SQLiteDatabase
     {
-        private const int OpenReadOnly = 0x00000001;
-        private const int CreateIfNecessary = 0x10000000;
         private readonly sqlite3 Handle;
 
         static SQLiteDatabase()
@@ -40,15 +38,12 @@ namespace Android.Database.Sqlite
         }
 
         /// <summary>
-        /// Flags as Android's: 0 opens read/write, OpenReadOnly read-only, and CreateIfNecessary
-        /// makes a missing file. The factory is not used.
+        /// Opens an existing file read/write, as Android's flag 0, the only one passed here, asks.
+        /// The factory is not used.
         /// </summary>
         public static SQLiteDatabase OpenDatabase(string Path, object Factory, int Flags)
         {
-            int OpenFlags = (Flags & OpenReadOnly) != 0 ? raw.SQLITE_OPEN_READONLY : raw.SQLITE_OPEN_READWRITE;
-            if ((Flags & CreateIfNecessary) != 0)
-                OpenFlags |= raw.SQLITE_OPEN_CREATE;
-            int Result = raw.sqlite3_open_v2(Path, out sqlite3 Handle, OpenFlags, null);
+            int Result = raw.sqlite3_open_v2(Path, out sqlite3 Handle, raw.SQLITE_OPEN_READWRITE, null);
             if (Result != raw.SQLITE_OK)
             {
                 string Message = raw.sqlite3_errstr(Result).utf8_to_string();
@@ -81,10 +76,12 @@ namespace Android.Database.Sqlite
                     var Row = new Cursor.Cell[Columns];
                     for (int Column = 0; Column < Columns; Column++)
                     {
-                        // Numbers are read before the text, which may convert the stored value.
+                        // The type is read first and the text last, since a read may convert
+                        // the stored value.
+                        bool IsNull = raw.sqlite3_column_type(Statement, Column) == raw.SQLITE_NULL;
                         Row[Column].Real = raw.sqlite3_column_double(Statement, Column);
                         Row[Column].Whole = raw.sqlite3_column_int(Statement, Column);
-                        if (raw.sqlite3_column_type(Statement, Column) != raw.SQLITE_NULL)
+                        if (!IsNull)
                             Row[Column].Text = raw.sqlite3_column_text(Statement, Column).utf8_to_string();
                     }
                     Rows.Add(Row);
