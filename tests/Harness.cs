@@ -30,10 +30,10 @@ namespace CommonFunction.Tests
 
         public CommonFunctions.CommonFunctions Calculator() => new CommonFunctions.CommonFunctions(this, this);
 
-        public Intent Run(CalculationType Type, PolicyData Data)
+        public Intent Run(CalculationType Type, PolicyData Data, CommonFunctions.CommonFunctions Reused = null)
         {
             Result = null;
-            CommonFunctions.CommonFunctions Calculator = this.Calculator();
+            CommonFunctions.CommonFunctions Calculator = Reused ?? this.Calculator();
             Calculator.SetCalculationType(Type);
             Calculator.SetPolicyData(Data);
             Calculator.SetDatabaseConnection(Database);

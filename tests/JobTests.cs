@@ -41,6 +41,15 @@ namespace CommonFunction.Tests
             File.Delete(Path);
             Assert.Equal(1, App.Successes);
             Assert.Equal(0, App.Result.GetDoubleExtra("FirstYearTax", -1));
+
+            // A path that cannot be made is reported as a failure.
+            Calculator = App.Calculator();
+            Calculator.SetCalculationType(CalculationType.GoodsAndServiceTax);
+            Calculator.SetPolicyData(new PolicyData { PolicyPlan = "814" });
+            Calculator.SetDBFilePath(System.IO.Path.Combine(Path, "bmaextra.s3db"));
+            Calculator.Calculate();
+            Assert.Equal(1, App.Failures);
+            Assert.True(Calculator.IsError);
         }
 
         [Fact]
@@ -141,11 +150,17 @@ namespace CommonFunction.Tests
                 "INSERT INTO NEWBONUS VALUES ('814', 2010, '16', '25', 0, 9999999, 40, 38)",
                 "INSERT INTO NEWBONUS VALUES ('814', 2020, '16', '25', 0, 9999999, 48, 45)",
                 "INSERT INTO NewFinalBonus (Plans, FromTerm, ToTerm, FAB1, FAB2, FAB3, FAB4) VALUES ('814', 15, 25, 5, 10, 20, 30)");
-            App.Run(CalculationType.Maturity, new PolicyData
+            var Data = new PolicyData
             {
                 PolicyPlan = "814", PolicyMode = "Y", PolicyTerm = 20, PolicyPayingTerm = 20, PolicySum = 200000,
                 PolicyAge = "30", PolicyCom = "2010-05-01"
-            });
+            };
+            // A failure on the same calculator, with no database yet, does not stop the next run.
+            var Calculator = App.Calculator();
+            Calculator.SetCalculationType(CalculationType.Maturity);
+            Calculator.SetPolicyData(Data);
+            Calculator.Calculate();
+            App.Run(CalculationType.Maturity, Data, Calculator);
             // Vested 200 x 40; interim 200 x 45 for the 10 years after 2020; final 200 x 30.
             Assert.Equal("8000", App.Extra("VestedBonus"));
             Assert.Equal("90000", App.Extra("InterimBonus"));

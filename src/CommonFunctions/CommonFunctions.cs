@@ -103,7 +103,11 @@ namespace CommonFunctions
             }
             catch (Exception Exx)
             {
+                IsError = true;
+                ExceptionMessage = Exx.Message;
                 LogError("ResetDatabaseConnection", "", Exx.ToString());
+                if (CalculationFailed != null)
+                    CalculationFailed.OnCalculationFailed(ExceptionMessage);
             }
         }
 
@@ -145,6 +149,7 @@ namespace CommonFunctions
          */
         public void Calculate()
         {
+            IsError = false;
             // Fires when SetCalculationType was never called, because ICalculationType is then 0.
             if (!EnumValidation(this, ICalculationType))
             {
