@@ -139,7 +139,7 @@ namespace CommonFunction.Tests
             Assert.Equal("1", App.Extra("InstDue"));
             Assert.Equal("10883", App.Extra("TotalPremiumDue"));
             // The lapse reaches 8 months on 2024-08-25.
-            Assert.Equal("23-08-2024", App.Extra("ValidUpto"));
+            Assert.Equal("24-08-2024", App.Extra("ValidUpto"));
             Assert.Equal("10-01-2029", App.Extra("ValidTill"));
         }
 

@@ -93,7 +93,7 @@ namespace CommonFunction.Tests
                 PolicyPlan = "814", PolicyMode = "Y", PolicyTerm = 20, PolicyPayingTerm = 20, PolicyBasicPremium = 10000,
                 PolicyCom = "2023-01-10", PolicyNextDue = "10/01/2024", CalculationDate = "2024-01-20"
             });
-            // 30 days' grace for yearly premiums, reported one day short.
+            // 30 days' grace for yearly premiums: the 30th day after the due date is lapsed.
             Assert.Equal("08-02-2024", App.Extra("ValidUpto"));
             Assert.Equal("0", App.Extra("LateFee"));
             Assert.Equal("10225", App.Extra("TotalPremiumDue"));
@@ -169,7 +169,7 @@ namespace CommonFunction.Tests
         {
             using Harness App = new Harness(
                 "INSERT INTO PLANS (PLAN_NO, PLAN_TYPE, STAX) VALUES ('814', 'Endowment', '4.5/2.25')",
-                "INSERT INTO LATEFEEREBATE VALUES (0, 1000000, '', 20, 100, 0, '2999-12-31')");
+                "INSERT INTO LATEFEEREBATE VALUES (0, 1000000, '1814,', 20, 100, 0, '2999-12-31')");
             // Dates far ahead, so that the campaign's five years from the due date outlast today.
             var Data = new PolicyData
             {
@@ -177,12 +177,23 @@ namespace CommonFunction.Tests
                 PolicyCom = "2095-01-10", PolicyNextDue = "2096-01-10", CalculationDate = "2096-07-25",
                 OptRevivalCampaignBenefit = true, RevivalCampaignDateVerificationRequired = true
             };
-            // Interest 558 less the rebate, 20 % capped at 100, plus 18 %.
+            // Interest 558 less the rebate, 20 % capped at 100, plus 18 %; the list excludes 1814, not 814.
             App.Run(CalculationType.Revival, Data);
             Assert.Equal("100", App.Extra("DiscountInLateFee"));
             Assert.Equal("540", App.Extra("LateFee"));
 
-            App.Database.ExecSQL("UPDATE LATEFEEREBATE SET VALIDTILL = '2000-01-01'");
+            // An excluded plan gets none, nor does a yearly mode, however written, where the campaign
+            // is for the first year's lapses of other modes.
+            App.Database.ExecSQL("UPDATE LATEFEEREBATE SET EXCLUDEDPLAN = '814,'");
+            App.Run(CalculationType.Revival, Data);
+            Assert.Equal("0", App.Extra("DiscountInLateFee"));
+            App.Database.ExecSQL("UPDATE LATEFEEREBATE SET EXCLUDEDPLAN = '', FIRSTYEAR = 1");
+            Data.PolicyMode = "Yearly";
+            App.Run(CalculationType.Revival, Data);
+            Assert.Equal("0", App.Extra("DiscountInLateFee"));
+
+            Data.PolicyMode = "Y";
+            App.Database.ExecSQL("UPDATE LATEFEEREBATE SET FIRSTYEAR = 0, VALIDTILL = '2000-01-01'");
             App.Run(CalculationType.Revival, Data);
             Assert.Equal("0", App.Extra("DiscountInLateFee"));
             Assert.Equal("658", App.Extra("LateFee"));

@@ -1914,7 +1914,7 @@ namespace CommonFunctions
                         {
                             if (RevivalCampaign.IsValidForFirstYearLapsationOnly)
                             {
-                                if (!IOcr.PolicyMode.Equals("Y"))// Only For Monthly Half-Yearly And Quarterly
+                                if (!PolicyMode.Equals("Y"))// Only For Monthly Half-Yearly And Quarterly
                                 {
                                     DateTime DueDate;
                                     if (DateTime.TryParseExact(PremiumDueStr, "dd'/'MM'/'yyyy",
@@ -1979,8 +1979,8 @@ namespace CommonFunctions
 
                     PreviousLaps = Laps;
                     // Steps back to the last counted instalment. The loop below moves forward a
-                    // day at a time until the lapse month count rises, giving the last day this
-                    // quote stays valid.
+                    // day at a time until the lapse month count rises, giving the first day this
+                    // quote no longer holds.
                     NextDue = NextDue.AddMonths(-(int)Months);
 
                     do
@@ -1993,7 +1993,7 @@ namespace CommonFunctions
                         Laps = Y * 12 + M + (D > 14 ? 1 : 0);
                     } while (Laps <= PreviousLaps);
 
-                    ValidTills = RevivalDate.AddDays(-1);
+                    ValidTills = RevivalDate;
                 }
                 else
                 {
@@ -2042,8 +2042,7 @@ namespace CommonFunctions
                 ResultIntent = new Intent();
                 ResultIntent.PutExtra("LateFee", LaspseTotalPremium.ToString());
                 ResultIntent.PutExtra("DiscountInLateFee", Math.Round(LateFeeRebate).ToString());
-                // One day is subtracted again from ValidTills, which was already set one day back
-                // above.
+                // ValidTills is the first day past the quote, so the day before it is reported.
                 ResultIntent.PutExtra("ValidUpto", ValidTills.AddDays(-1).ToString("dd'-'MM'-'yyyy"));
                 ResultIntent.PutExtra("InstDue", TotPaid.ToString());
                 ResultIntent.PutExtra("TotalPremiumDue", TotalPremium.ToString());

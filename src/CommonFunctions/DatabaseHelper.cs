@@ -1746,8 +1746,8 @@ namespace CommonFunctions
             SqldbQuery = "SELECT * " +
                             "FROM LATEFEEREBATE " +
                             "WHERE " + BasicPremium + " BETWEEN MINPREMIUM AND MAXPREMIUM " +
-                            "AND (EXCLUDEDPLAN NOT LIKE ? OR EXCLUDEDPLAN NOT LIKE ?)";
-            string[] param = new string[] { "%" + PlanNo + ",%", "%," + PlanNo + ",%" };
+                            "AND (EXCLUDEDPLAN NOT LIKE ? AND EXCLUDEDPLAN NOT LIKE ?)";
+            string[] param = new string[] { PlanNo + ",%", "%," + PlanNo + ",%" };
             RevivalCampaign returnVal;
             ICursor c = Sqldb.RawQuery(SqldbQuery, param);
             c.MoveToFirst();
