@@ -136,15 +136,21 @@ namespace CommonFunction.Tests
         [Fact]
         public void LoanSurrenderCountsEachGuaranteedAdditionBlockFromItsStart()
         {
-            using Harness App = new Harness();
+            using Harness App = new Harness("INSERT INTO PLANS (PLAN_NO, PLAN_TYPE, LOANS) VALUES ('863', 'Endowment', 1)");
             PolicyData Policy(string Due) => new PolicyData
             {
                 PolicyPlan = "863", PolicyMode = "Y", PolicyTerm = 40, PolicyPayingTerm = 40, PolicySum = 100000,
                 PolicyBasicPremium = 5000, PolicyAge = "30", PolicyCom = "2000-01-01", PolicyNextDue = Due, CalculationDate = Due
             };
+            // 2 years: paid-up 2/40 of the sum, and a loan of 90 % of it, which a later run does not keep.
+            var Calculator = App.Calculator();
+            App.Run(CalculationType.LoanSurrender, Policy("2002-01-01"), Calculator);
+            Assert.Equal("4500", App.Extra("LoanVal"));
+
             // 25 years: paid-up 25/40 of the sum, 15 years at 50 and 5 at 55 a thousand.
-            App.Run(CalculationType.LoanSurrender, Policy("2025-01-01"));
+            App.Run(CalculationType.LoanSurrender, Policy("2025-01-01"), Calculator);
             Assert.Equal("165000", App.Extra("SurrenderAmount"));
+            Assert.Equal("0", App.Extra("LoanVal"));
 
             // 35 years: paid-up 35/40, 15 years at 50, 10 at 55 and 5 at 60.
             App.Run(CalculationType.LoanSurrender, Policy("2035-01-01"));

@@ -4510,10 +4510,11 @@ namespace CommonFunctions
                             LoanVal = (SurrenderAmount * 75 / 100);
                         else
                         {
-                            // Regular-premium 863/864 loans exist only in the first 3 years; later
-                            // years keep LoanVal from any earlier run.
+                            // Regular-premium 863/864 loans exist only in the first 3 years.
                             if (IDiffValue.Years < 3)
                                 LoanVal = (SurrenderAmount * 90 / 100);
+                            else
+                                LoanVal = 0;
                         }
                     }
                     else
