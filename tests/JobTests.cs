@@ -153,7 +153,7 @@ namespace CommonFunction.Tests
             var Data = new PolicyData
             {
                 PolicyPlan = "814", PolicyMode = "Y", PolicyTerm = 20, PolicyPayingTerm = 20, PolicySum = 200000,
-                PolicyAge = "30", PolicyCom = "2010-05-01"
+                PolicyAge = "30", PolicyCom = "01/05/2010"
             };
             // A failure on the same calculator, with no database yet, does not stop the next run.
             var Calculator = App.Calculator();
@@ -181,7 +181,7 @@ namespace CommonFunction.Tests
             App.Run(CalculationType.LoanSurrender, new PolicyData
             {
                 PolicyPlan = "162", PolicyMode = "Y", PolicyTerm = 20, PolicyPayingTerm = 20, PolicySum = 100000,
-                PolicyBasicPremium = 5000, PolicyAge = "30", PolicyCom = "2015-04-01", PolicyNextDue = "2020-04-01",
+                PolicyBasicPremium = 5000, PolicyAge = "30", PolicyCom = "01/04/2015", PolicyNextDue = "2020-04-01",
                 CalculationDate = "2020-04-01"
             });
             // Five years: guaranteed 50 a thousand a year, paid-up 250 a thousand, and 30 % of both.
@@ -197,7 +197,7 @@ namespace CommonFunction.Tests
             using Harness App = new Harness();
             App.Run(CalculationType.Annuity, new PolicyData
             {
-                PolicyPlan = "850", PolicyTerm = 10, PolicyCom = "2020-02-15", AnnuityMode = "Q", AnnuityAmount = 12345.6
+                PolicyPlan = "850", PolicyTerm = 10, PolicyCom = "15/02/2020", AnnuityMode = "Q", AnnuityAmount = 12345.6
             });
             Assert.Equal("2030-05-15", App.Extra("AnnuityDate"));
             Assert.Equal("12346", App.Extra("AnnuityAmount"));
@@ -212,7 +212,7 @@ namespace CommonFunction.Tests
             App.Run(CalculationType.RiskCover, new PolicyData
             {
                 PolicyPlan = "814", PolicyMode = "Y", PolicyTerm = 20, PolicyPayingTerm = 20, PolicySum = 200000,
-                PolicyAge = "30", PolicyCom = "2015-04-01", PolicyNextDue = "2020-04-01"
+                PolicyAge = "30", PolicyCom = "01/04/2015", PolicyNextDue = "2020-04-01"
             });
             // Five years paid at the 2020 rate of 45 a thousand; final addition 30 a thousand.
             Assert.Equal("200000", App.Extra("BasicAmount"));

@@ -2142,6 +2142,9 @@ namespace CommonFunctions
                 if (DateTime.TryParseExact(IOcr.PolicyCom, "yyyy'-'MM'-'dd",
                     System.Globalization.CultureInfo.InvariantCulture, DateTimeStyles.None, out CalendarDate))
                     CalendarDate = DateTime.ParseExact(CalendarDate.ToString("dd'/'MM'/'yyyy"), "dd'/'MM'/'yyyy", CultureInfo.InvariantCulture).Date;
+                else if (DateTime.TryParseExact(IOcr.PolicyCom, "dd'/'MM'/'yyyy",
+                    System.Globalization.CultureInfo.InvariantCulture, DateTimeStyles.None, out CalendarDate))
+                    CalendarDate = DateTime.ParseExact(CalendarDate.ToString("dd'/'MM'/'yyyy"), "dd'/'MM'/'yyyy", CultureInfo.InvariantCulture).Date;
 
                 DateTime PrmDueDate = CalendarDate.AddYears((int)PolicyPT);
                 IOcr.PremiumEndDate = PrmDueDate.ToString("yyyy'-'MM'-'dd");
@@ -3565,6 +3568,9 @@ namespace CommonFunctions
                 if (DateTime.TryParseExact(IOcr.PolicyCom, "yyyy'-'MM'-'dd",
                     System.Globalization.CultureInfo.InvariantCulture, DateTimeStyles.None, out ComDate))
                     ComDate = DateTime.ParseExact(ComDate.ToString("dd'/'MM'/'yyyy"), "dd'/'MM'/'yyyy", CultureInfo.InvariantCulture).Date;
+                else if (DateTime.TryParseExact(IOcr.PolicyCom, "dd'/'MM'/'yyyy",
+                    System.Globalization.CultureInfo.InvariantCulture, DateTimeStyles.None, out ComDate))
+                    ComDate = DateTime.ParseExact(ComDate.ToString("dd'/'MM'/'yyyy"), "dd'/'MM'/'yyyy", CultureInfo.InvariantCulture).Date;
 
                 DateTime PrmDueDate = ComDate.AddYears((int)PolicyPT);
                 IOcr.PremiumEndDate = PrmDueDate.ToString("yyyy'-'MM'-'dd");
@@ -4605,10 +4611,12 @@ namespace CommonFunctions
                         IM = 1;
                         break;
                 }
-                // Only yyyy-MM-dd is accepted. Any other format ends without calling either
-                // listener.
+                // The date is accepted as either yyyy-MM-dd or dd/MM/yyyy. Any other format ends
+                // without calling either listener.
                 if (DateTime.TryParseExact(IOcr.PolicyCom, "yyyy'-'MM'-'dd",
-                    System.Globalization.CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime DocDate))
+                    System.Globalization.CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime DocDate) ||
+                    DateTime.TryParseExact(IOcr.PolicyCom, "dd'/'MM'/'yyyy",
+                    System.Globalization.CultureInfo.InvariantCulture, DateTimeStyles.None, out DocDate))
                 {
                     DateTime DocEndDate;
                     switch (IOcr.PolicyPlan)
@@ -4700,6 +4708,9 @@ namespace CommonFunctions
 
                 DateTime CalendarDate;
                 if (DateTime.TryParseExact(IOcr.PolicyCom, "yyyy'-'MM'-'dd",
+                    System.Globalization.CultureInfo.InvariantCulture, DateTimeStyles.None, out CalendarDate))
+                    CalendarDate = DateTime.ParseExact(CalendarDate.ToString("dd'/'MM'/'yyyy"), "dd'/'MM'/'yyyy", CultureInfo.InvariantCulture).Date;
+                else if (DateTime.TryParseExact(IOcr.PolicyCom, "dd'/'MM'/'yyyy",
                     System.Globalization.CultureInfo.InvariantCulture, DateTimeStyles.None, out CalendarDate))
                     CalendarDate = DateTime.ParseExact(CalendarDate.ToString("dd'/'MM'/'yyyy"), "dd'/'MM'/'yyyy", CultureInfo.InvariantCulture).Date;
 
