@@ -17,6 +17,8 @@ namespace CommonFunction.Tests
     public class JobTests
     {
         private const string Tax814 = "INSERT INTO PLANS (PLAN_NO, PLAN_TYPE, STAX) VALUES ('814', 'Endowment', '4.5/2.25')";
+        // Lists a plan that holds 814's digits, ahead of 814's own row.
+        private const string FinalBonusOf1814 = "INSERT INTO NewFinalBonus (Plans, FromTerm, ToTerm, FAB1, FAB2, FAB3, FAB4) VALUES ('1814', 15, 25, 1, 1, 1, 1)";
 
         [Fact]
         public void GoodsAndServiceTaxSplitsThePlansRates()
@@ -149,7 +151,8 @@ namespace CommonFunction.Tests
             using Harness App = new Harness(
                 "INSERT INTO NEWBONUS VALUES ('814', 2010, '16', '25', 0, 9999999, 40, 38)",
                 "INSERT INTO NEWBONUS VALUES ('814', 2020, '16', '25', 0, 9999999, 48, 45)",
-                "INSERT INTO NewFinalBonus (Plans, FromTerm, ToTerm, FAB1, FAB2, FAB3, FAB4) VALUES ('814', 15, 25, 5, 10, 20, 30)");
+                FinalBonusOf1814,
+                "INSERT INTO NewFinalBonus (Plans, FromTerm, ToTerm, FAB1, FAB2, FAB3, FAB4) VALUES ('14,814', 15, 25, 5, 10, 20, 30)");
             var Data = new PolicyData
             {
                 PolicyPlan = "814", PolicyMode = "Y", PolicyTerm = 20, PolicyPayingTerm = 20, PolicySum = 200000,
@@ -208,7 +211,8 @@ namespace CommonFunction.Tests
         {
             using Harness App = new Harness(
                 "INSERT INTO NEWBONUS VALUES ('814', 2020, '16', '25', 0, 9999999, 48, 45)",
-                "INSERT INTO NewFinalBonus (Plans, FromTerm, ToTerm, FAB1, FAB2, FAB3, FAB4) VALUES ('814', 15, 25, 5, 10, 20, 30)");
+                FinalBonusOf1814,
+                "INSERT INTO NewFinalBonus (Plans, FromTerm, ToTerm, FAB1, FAB2, FAB3, FAB4) VALUES ('814,815', 15, 25, 5, 10, 20, 30)");
             App.Run(CalculationType.RiskCover, new PolicyData
             {
                 PolicyPlan = "814", PolicyMode = "Y", PolicyTerm = 20, PolicyPayingTerm = 20, PolicySum = 200000,

@@ -238,7 +238,7 @@ namespace CommonFunctions
             // The four patterns find the plan number inside a comma-separated PLANS list: in the
             // middle, at the end, at the start, or on its own. Only the first matching row is
             // used.
-            string[] param = new string[] { "%," + Plan + ",%", "%," + Plan + "%", "%" + Plan + ",%", "%" + Plan + "%" };
+            string[] param = new string[] { "%," + Plan + ",%", "%," + Plan, Plan + ",%", Plan };
             ICursor c = Sqldb.RawQuery(SqldbQuery, param);
             c.MoveToFirst();
             if (c.Count > 0)
@@ -272,7 +272,7 @@ namespace CommonFunctions
         public double GetFabRate(int Plan, double Term, double SumAssured)
         {
             double Ret = 0;
-            SqldbQuery = "SELECT FAB1, FAB2, FAB3, FAB4, FromTerm, ToTerm from NewFinalBonus WHERE (Plans LIKE '%," + Plan + ",%' OR Plans LIKE '%," + Plan + "%' OR Plans LIKE '%" + Plan + ",%' OR Plans LIKE '%" + Plan + "%') AND " + Term + " >= FromTerm and " + Term + " <= ToTerm";
+            SqldbQuery = "SELECT FAB1, FAB2, FAB3, FAB4, FromTerm, ToTerm from NewFinalBonus WHERE (Plans LIKE '%," + Plan + ",%' OR Plans LIKE '%," + Plan + "' OR Plans LIKE '" + Plan + ",%' OR Plans LIKE '" + Plan + "') AND " + Term + " >= FromTerm and " + Term + " <= ToTerm";
             ICursor c = Sqldb.RawQuery(SqldbQuery, null);
             c.MoveToFirst();
             if (c.Count > 0)
