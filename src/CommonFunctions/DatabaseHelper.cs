@@ -1044,8 +1044,8 @@ namespace CommonFunctions
             }
 
             double CalculatedPremium = 0;
-            // Without a rate row, or with a PREMIUM value that does not parse, the starting basic
-            // sum is returned as is.
+            // Without a rate row, with a PREMIUM value that does not parse, or without a step, the
+            // starting basic sum is returned as is.
             double Ret = BasicSum;
 
             SqldbQuery = "SELECT * FROM Rates WHERE PLAN = ? AND AGE = '" + Age + "' AND TERM = '" + Term + "' AND PPT = '" + PayingTerm + "'";
@@ -1059,7 +1059,7 @@ namespace CommonFunctions
                     // (per 1000 of sum) reaches the requested premium. For example, with rate 50
                     // and start 60000 the premium is 3000; for a target of 3200, the step to 65000
                     // gives 3250 and the loop stops at 65000.
-                    while (Premium > CalculatedPremium)
+                    while (Premium > CalculatedPremium && BasicIncrement > 0)
                     {
                         CalculatedPremium = Math.Round((RateRet * Ret) / 1000);
                         if (CalculatedPremium < Premium)
@@ -1319,8 +1319,7 @@ namespace CommonFunctions
                     {
                         LoyaltyRate = 0;
                         SqldbQuery = "SELECT * FROM Loyalty WHERE PLAN = '165'";
-                        // The first cursor is replaced without being closed here. Only this
-                        // fallback cursor reaches the Close call below.
+                        d.Close();
                         d = Sqldb.RawQuery(SqldbQuery, null);
                         d.MoveToFirst();
                         while (!d.IsAfterLast)
