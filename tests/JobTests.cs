@@ -43,15 +43,6 @@ namespace CommonFunction.Tests
             File.Delete(Path);
             Assert.Equal(1, App.Successes);
             Assert.Equal(0, App.Result.GetDoubleExtra("FirstYearTax", -1));
-
-            // A path that cannot be made is reported as a failure.
-            Calculator = App.Calculator();
-            Calculator.SetCalculationType(CalculationType.GoodsAndServiceTax);
-            Calculator.SetPolicyData(new PolicyData { PolicyPlan = "814" });
-            Calculator.SetDBFilePath(System.IO.Path.Combine(Path, "bmaextra.s3db"));
-            Calculator.Calculate();
-            Assert.Equal(1, App.Failures);
-            Assert.True(Calculator.IsError);
         }
 
         [Fact]

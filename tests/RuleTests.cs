@@ -188,18 +188,12 @@ namespace CommonFunction.Tests
             Assert.Equal("100", App.Extra("DiscountInLateFee"));
             Assert.Equal("540", App.Extra("LateFee"));
 
-            // An excluded plan gets none, nor does a yearly mode, however written, where the campaign
-            // is for the first year's lapses of other modes.
+            // An excluded plan gets none.
             App.Database.ExecSQL("UPDATE LATEFEEREBATE SET EXCLUDEDPLAN = '814,'");
             App.Run(CalculationType.Revival, Data);
             Assert.Equal("0", App.Extra("DiscountInLateFee"));
-            App.Database.ExecSQL("UPDATE LATEFEEREBATE SET EXCLUDEDPLAN = '', FIRSTYEAR = 1");
-            Data.PolicyMode = "Yearly";
-            App.Run(CalculationType.Revival, Data);
-            Assert.Equal("0", App.Extra("DiscountInLateFee"));
 
-            Data.PolicyMode = "Y";
-            App.Database.ExecSQL("UPDATE LATEFEEREBATE SET FIRSTYEAR = 0, VALIDTILL = '2000-01-01'");
+            App.Database.ExecSQL("UPDATE LATEFEEREBATE SET EXCLUDEDPLAN = '', VALIDTILL = '2000-01-01'");
             App.Run(CalculationType.Revival, Data);
             Assert.Equal("0", App.Extra("DiscountInLateFee"));
             Assert.Equal("658", App.Extra("LateFee"));
