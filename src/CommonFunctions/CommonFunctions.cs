@@ -298,7 +298,7 @@ namespace CommonFunctions
                 PolicyData IOcr = IPolicyData;
                 string PolicyPlan = IOcr.PolicyPlan;
                 string PolicyMode = FixPaymentMode(IOcr.PolicyMode);
-                double PolicyPremium = Convert.ToDouble(IOcr.PolicyBasicPremium);
+                double PolicyPremium = IOcr.PolicyBasicPremium;
                 DateTime CalenderDate;
                 // The date is accepted as either yyyy-MM-dd or dd/MM/yyyy. If neither matches,
                 // CalenderDate stays at DateTime.MinValue and every month count below is measured
@@ -529,9 +529,9 @@ namespace CommonFunctions
                 PolicyData IOcr = IPolicyData;
                 string PolicyPlan = IOcr.PolicyPlan;
                 string PolicyMode = FixPaymentMode(IOcr.PolicyMode);
-                double PolicyTerm = Convert.ToDouble(IOcr.PolicyTerm);
-                double PolicyPayingTerm = Convert.ToDouble(IOcr.PolicyPayingTerm);
-                double PolicySum = Convert.ToDouble(IOcr.PolicySum);
+                double PolicyTerm = IOcr.PolicyTerm;
+                double PolicyPayingTerm = IOcr.PolicyPayingTerm;
+                double PolicySum = IOcr.PolicySum;
 
                 double Age = 0;
                 if (!string.IsNullOrEmpty(IOcr.PolicyAge))
@@ -752,7 +752,7 @@ namespace CommonFunctions
                         {
                             double NonCumulativeValue = Math.Round(IOcr.PolicyBasicPremium * GIBValue);
                             //-- Adding Terminal Benefit If Last Year
-                            if (Count == (int)Terminal)
+                            if (Count == Terminal)
                             {
                                 NonCumulativeValue += GTB;
                             }
@@ -766,7 +766,7 @@ namespace CommonFunctions
                                 FinalCumulativeValue = FinalCumulativeValue + (FinalCumulativeValue * 5.0 / 100);
 
                             //-- Adding Terminal Benefit If Lastyear
-                            if (Count == (int)Terminal)
+                            if (Count == Terminal)
                             {
                                 FinalCumulativeValue += GTB;
                             }
@@ -1312,8 +1312,8 @@ namespace CommonFunctions
                 PolicyData IOcr = IPolicyData;
                 string PolicyPlan = IOcr.PolicyPlan;
                 string PolicyMode = FixPaymentMode(IOcr.PolicyMode);
-                double PolicyPayingTerm = Convert.ToDouble(IOcr.PolicyPayingTerm);
-                double PolicySum = Convert.ToDouble(IOcr.PolicySum);
+                double PolicyPayingTerm = IOcr.PolicyPayingTerm;
+                double PolicySum = IOcr.PolicySum;
                 double PolicyPremium = IOcr.PolicyBasicPremium;
 
                 double Age = 0;
@@ -1401,7 +1401,7 @@ namespace CommonFunctions
                         IComm.BillDate = BillDate.ToString("yyyy'-'MM'-'dd");
                         IComm.PayDate = IComm.BillDate;
                         CommisionSerializecs BundleData = new CommisionSerializecs { Comms = IComm };
-                        Commissions.Add((IParcelable)BundleData);
+                        Commissions.Add(BundleData);
 
                         IsError = false;
                         ResultIntent = new Intent();
@@ -1665,7 +1665,7 @@ namespace CommonFunctions
                         IComm.PayDate = IComm.BillDate;
 
                     CommisionSerializecs Data = new CommisionSerializecs { Comms = IComm };
-                    Commissions.Add((IParcelable)Data);
+                    Commissions.Add(Data);
 
 
                     switch (PolicyMode)
@@ -1764,8 +1764,8 @@ namespace CommonFunctions
                 string PolicyMode = FixPaymentMode(IOcr.PolicyMode);
                 // Mode "E" is handled as monthly from here on.
                 PolicyMode = PolicyMode == "E" ? "M" : PolicyMode;
-                double PolicyTerm = Convert.ToDouble(IOcr.PolicyTerm);
-                double PolicyPayingTerm = Convert.ToDouble(IOcr.PolicyPayingTerm);
+                double PolicyTerm = IOcr.PolicyTerm;
+                double PolicyPayingTerm = IOcr.PolicyPayingTerm;
                 string CalculationDate = DateTime.Today.Date.ToString("dd'/'MM'/'yyyy");
                 if (!string.IsNullOrEmpty(IOcr.CalculationDate))
                     CalculationDate = IOcr.CalculationDate;
@@ -2113,12 +2113,12 @@ namespace CommonFunctions
                     return;
                 }
 
-                double PolicyTerm = Convert.ToDouble(IOcr.PolicyTerm);
-                double PolicyPT = Convert.ToDouble(IOcr.PolicyPayingTerm);
+                double PolicyTerm = IOcr.PolicyTerm;
+                double PolicyPT = IOcr.PolicyPayingTerm;
                 // A paying term of 1 (single premium) is replaced by the policy term wherever PT
                 // is used.
                 double PT = PolicyPT == 1 ? PolicyTerm : PolicyPT;
-                double PolicySum = Convert.ToDouble(IOcr.PolicySum);
+                double PolicySum = IOcr.PolicySum;
 
                 double Age = 0;
                 if (!string.IsNullOrEmpty(IOcr.PolicyAge))
@@ -2549,7 +2549,7 @@ namespace CommonFunctions
                 }
                 else
                 {
-                    switch (Convert.ToInt32(Xplan))
+                    switch (Xplan)
                     {
                         case 3:
                         case 7:
@@ -3215,7 +3215,7 @@ namespace CommonFunctions
                                     {
                                         double NonCumulativeValue = Math.Round(IOcr.PolicyBasicPremium * GIBValue);
                                         //-- Adding Terminal Benefit If Last Year
-                                        if (Count == (int)Terminal)
+                                        if (Count == Terminal)
                                         {
                                             IMaturity.GIB = Math.Round(NonCumulativeValue);
                                             NonCumulativeValue += IMaturity.GTB;
@@ -3230,7 +3230,7 @@ namespace CommonFunctions
                                             FinalCumulativeValue = FinalCumulativeValue + (FinalCumulativeValue * 5.0 / 100);
 
                                         //-- Adding Terminal Benefit If Lastyear
-                                        if (Count == (int)Terminal)
+                                        if (Count == Terminal)
                                         {
                                             IMaturity.GIB = Math.Round(FinalCumulativeValue);
                                             FinalCumulativeValue += IMaturity.GTB;
@@ -3543,9 +3543,9 @@ namespace CommonFunctions
 
                 double y, z;
 
-                double PolicyTerm = Convert.ToDouble(IOcr.PolicyTerm);
-                double PolicyPT = Convert.ToDouble(IOcr.PolicyPayingTerm);
-                double PolicySum = Convert.ToDouble(IOcr.PolicySum);
+                double PolicyTerm = IOcr.PolicyTerm;
+                double PolicyPT = IOcr.PolicyPayingTerm;
+                double PolicySum = IOcr.PolicySum;
 
                 double Age = 0;
                 if (!string.IsNullOrEmpty(IOcr.PolicyAge))
@@ -4262,7 +4262,7 @@ namespace CommonFunctions
                             PaidUp = 0;
                             // Plans 111 and 150 base surrender on premiums, counting years paid
                             // minus one.
-                            SurrenderAmount = Math.Round(Convert.ToDouble(IOcr.PolicyBasicPremium) * (IDiffValue.Years - 1) * rate / 100, 1);
+                            SurrenderAmount = Math.Round(IOcr.PolicyBasicPremium * (IDiffValue.Years - 1) * rate / 100, 1);
                         }
                         else
                             SurrenderAmount = Math.Round(rate * (InterimBonus + AccruedBonus + MAA) / 100, 1);
@@ -4309,16 +4309,16 @@ namespace CommonFunctions
                                     switch (IDiffValue.Years)
                                     {
                                         case 1:
-                                            SurrenderAmount = Convert.ToDouble(IOcr.PolicyBasicPremium) * 75 / 100;
+                                            SurrenderAmount = IOcr.PolicyBasicPremium * 75 / 100;
                                             break;
                                         case 2:
-                                            SurrenderAmount = Convert.ToDouble(IOcr.PolicyBasicPremium) * 75 / 100;
+                                            SurrenderAmount = IOcr.PolicyBasicPremium * 75 / 100;
                                             break;
                                         case 3:
-                                            SurrenderAmount = Convert.ToDouble(IOcr.PolicyBasicPremium) * 75 / 100;
+                                            SurrenderAmount = IOcr.PolicyBasicPremium * 75 / 100;
                                             break;
                                         default:
-                                            SurrenderAmount = Convert.ToDouble(IOcr.PolicyBasicPremium) * 90 / 100;
+                                            SurrenderAmount = IOcr.PolicyBasicPremium * 90 / 100;
                                             break;
                                     }
                                 }
@@ -4495,7 +4495,7 @@ namespace CommonFunctions
                 if (IOcr.PolicyPlan.Equals("816") || IOcr.PolicyPlan.Equals("916"))
                 {
                     // This overrides any earlier surrender value for these plans.
-                    SurrenderAmount = (Convert.ToDouble(IOcr.PolicyBasicPremium) * (IDiffValue.Years < 2 ? 75 : 90) / 100);
+                    SurrenderAmount = (IOcr.PolicyBasicPremium * (IDiffValue.Years < 2 ? 75 : 90) / 100);
                 }
 
                 TotalBonus = InterimBonus + AccruedBonus;
@@ -4662,8 +4662,8 @@ namespace CommonFunctions
             try
             {
                 PolicyData IOcr = IPolicyData;
-                double PolicyTerm = Convert.ToDouble(IOcr.PolicyTerm);
-                double PolicyPT = Convert.ToDouble(IOcr.PolicyPayingTerm);
+                double PolicyTerm = IOcr.PolicyTerm;
+                double PolicyPT = IOcr.PolicyPayingTerm;
 
                 double Age = 0;
                 if (!string.IsNullOrEmpty(IOcr.PolicyAge))
