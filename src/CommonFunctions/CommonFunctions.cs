@@ -1034,17 +1034,11 @@ namespace CommonFunctions
                                 case "947":
                                 case "848":
                                 case "948":
-                                    // Duration and SumFactor alias the table arrays, so these
-                                    // writes change Terms and Percentage in place.
-                                    // Percentage[index] below therefore already includes the added
-                                    // points.
-                                    int[] Duration = Terms;
-                                    int i = index;
-                                    Duration[i] = PolicyTerm == 16 ? Terms[index] + 2 : PolicyTerm == 18 ? Terms[index] + 4 : PolicyTerm == 20 ? Terms[index] + 6 : Terms[index];
+                                    // These writes change Terms and Percentage in place, so
+                                    // Percentage[index] below already includes the added points.
+                                    Terms[index] = PolicyTerm == 16 ? Terms[index] + 2 : PolicyTerm == 18 ? Terms[index] + 4 : PolicyTerm == 20 ? Terms[index] + 6 : Terms[index];
                                     DueDates[index] = CalendarDate.AddYears(Terms[index]);
-                                    int[] SumFactor = Percentage;
-                                    int ind = index;
-                                    SumFactor[ind] = PolicyTerm == 16 ? SumFactor[index] + 5 : PolicyTerm == 18 ? SumFactor[index] + 10 : PolicyTerm == 20 ? SumFactor[index] + 15 : SumFactor[index];
+                                    Percentage[index] = PolicyTerm == 16 ? Percentage[index] + 5 : PolicyTerm == 18 ? Percentage[index] + 10 : PolicyTerm == 20 ? Percentage[index] + 15 : Percentage[index];
                                     SumAmounts[index] = (PolicySum * Percentage[index]) / 100;
                                     break;
 
@@ -3041,7 +3035,6 @@ namespace CommonFunctions
                         case 947:
                         case 948:
                             SA = 0;
-                            SA = 0;
                             switch (PolicyTerm)
                             {
                                 case 14:
@@ -3103,8 +3096,7 @@ namespace CommonFunctions
                                 TG2 = 550 * TQ;
                                 TG3 = 600 * TQ;
                             }
-                            double G = TG1 + TG2 + TG3;
-                            IMaturity.GA = G;
+                            IMaturity.GA = TG1 + TG2 + TG3;
                             IMaturity.MatAmount = Math.Round(PolicySum + IMaturity.GA);
                             break;
 
@@ -3541,7 +3533,7 @@ namespace CommonFunctions
                 //-- Created For Retreiving Details
                 bool ForCustomerService = false;
 
-                double y, z;
+                double y;
 
                 double PolicyTerm = IOcr.PolicyTerm;
                 double PolicyPT = IOcr.PolicyPayingTerm;
@@ -3609,10 +3601,8 @@ namespace CommonFunctions
                     CurrentDateStr = CurrentDate.ToString("dd'/'MM'/'yyyy");
                 }
 
-                // y counts whole years of premium paid (next due minus commencement); z is never
-                // used.
+                // y counts whole years of premium paid (next due minus commencement).
                 y = DateDifference(PolicyNextDue, CalendarDates).Years;
-                z = DateDifference(CurrentDateStr, CalendarDates).Years;
 
                 if (!(IOcr.PolicyPlan == "112" || IOcr.PolicyPlan == "151" || IOcr.PolicyPlan == "162" || IOcr.PolicyPlan == "863"))
                 {
@@ -3793,8 +3783,7 @@ namespace CommonFunctions
                     if (Pattern)
                     {
                         double TempSum;
-                        string SA = IOcr.PolicyPlan;
-                        switch (SA)
+                        switch (IOcr.PolicyPlan)
                         {
                             case "112":
                                 AccruedBonus = 75 * ((PolicySum) / 1000) * Counts;
@@ -4174,8 +4163,7 @@ namespace CommonFunctions
                 // months left, instead of using the SV tables.
                 if (IDiffValue.Years == PolicyTerm - 1 && IDiffValue.Months > 0)
                 {
-                    double TempSpace = IDiffValue.Months;
-                    switch (TempSpace)
+                    switch (IDiffValue.Months)
                     {
                         case 1:
                             SurrenderAmount = Math.Round(.99284 * (PaidUp + AccruedBonus));
@@ -4365,14 +4353,12 @@ namespace CommonFunctions
                                     string SpecialSurrenderValue = IHelper.DhanSanchaySpecialSurrenderValue(IDiffValue.Years, PolicyTerm, PolicyPT);
                                     if (!float.TryParse(SpecialSurrenderValue, out float SpecialSurrenderVal))
                                         SpecialSurrenderVal = 0f;
-                                    double Yr = IDiffValue.Years;
-                                    double Pt = PolicyPT;
                                     // Surrender is scaled by the share of the paying term
                                     // completed. It switches to the full factor once that share is
                                     // reached.
-                                    double SpecialFactor = (Yr / Pt);
+                                    double SpecialFactor = (IDiffValue.Years / PolicyPT);
                                     SurrenderAmount = Math.Round(SpecialSurrenderVal * SpecialFactor * GuarnteedSaleBenefitValue);
-                                    if (IDiffValue.Years >= Pt)
+                                    if (IDiffValue.Years >= PolicyPT)
                                         SurrenderAmount = Math.Round(SpecialSurrenderVal * GuarnteedSaleBenefitValue);
 
                                     //-- Scenario We Have Reached Maturity
@@ -5199,11 +5185,10 @@ namespace CommonFunctions
                 DateTime IEnd = DateTime.ParseExact(Date2, "dd'/'MM'/'yyyy", null);
                 long TicksK = 0;
                 long lngM = 0;
-                var DtCur = IStart;
                 var DtEnd = IEnd;
 
                 //---------------判断年份
-                while (DtEnd <= DtCur)
+                while (DtEnd <= IStart)
                 {
                     DtEnd = DtEnd.AddYears(1);
                     TicksK = TicksK + 1;
@@ -5213,12 +5198,11 @@ namespace CommonFunctions
                 IDiff.Years = (TicksK - 1);
                 IEnd = IEnd.AddYears((int)IDiff.Years);
 
-                DtCur = IStart;
                 DtEnd = IEnd;
 
 
                 //---------------判断月份
-                while (DtEnd <= DtCur)
+                while (DtEnd <= IStart)
                 {
                     DtEnd = DtEnd.AddMonths(1);
                     lngM = lngM + 1;
@@ -5226,18 +5210,16 @@ namespace CommonFunctions
                 IDiff.Months = (lngM - 1);
                 IEnd = IEnd.AddMonths((int)IDiff.Months);
 
-                DtCur = IStart;
                 DtEnd = IEnd;
 
                 //--------------判断天数
                 long lngR = 0;
-                while (DtEnd <= DtCur)
+                while (DtEnd <= IStart)
                 {
                     DtEnd = DtEnd.AddDays(1);
                     lngR = lngR + 1;
                 }
                 IDiff.Days = (lngR - 1);
-                IEnd = IEnd.AddDays((int)IDiff.Days);
 
                 return IDiff;
             }

@@ -1001,8 +1001,7 @@ namespace CommonFunctions
                         // The SUM column is a percentage of the monthly figure. For example, 400 ×
                         // 112 / 100 = 448. Decimal Math.Round with 0 digits rounds half to even,
                         // so 448.5 becomes 448.
-                        decimal temp = Math.Round(Convert.ToDecimal((MonthlyPremium * RateRet) / 100), 0);
-                        Ret = Convert.ToDouble(temp);
+                        Ret = Convert.ToDouble(Math.Round(Convert.ToDecimal((MonthlyPremium * RateRet) / 100), 0));
                     }
                     c.MoveToNext();
                 }
@@ -1670,8 +1669,7 @@ namespace CommonFunctions
                 double PPT = 26;
                 double ApriMinAge = 18;
                 double ExP = Evaluate($"{PPT} - {PolicyTerm}");
-                String ApriPPT = $"{Evaluate($"{ApriMinAge} - {ExP}")}";
-                Ret = ApriPPT;
+                Ret = $"{Evaluate($"{ApriMinAge} - {ExP}")}";
             }
             else
             {
