@@ -849,7 +849,7 @@ namespace CommonFunctions
                 }
                 else if (PolicyPlan.Equals("871"))
                 {
-                    int ips = 0;
+                    int EntryAge = 0;
                     if (string.IsNullOrEmpty(IOcr.PolicyAge))
                     {
                         IsError = true;
@@ -860,7 +860,7 @@ namespace CommonFunctions
                     }
                     else
                     {
-                        ips = Convert.ToInt32(IOcr.PolicyAge);
+                        EntryAge = Convert.ToInt32(IOcr.PolicyAge);
                     }
 
                     if (IOcr.SurvivalOption == 0)
@@ -877,8 +877,8 @@ namespace CommonFunctions
                         int SP = new CommonFunction.IncomeBenefitCalculator().GetIncomeBenefitStartYear((int)IOcr.PolicyPayingTerm);
                         if (SP > 0)
                         {
-                            int CYear = ips + SP;
-                            // Payments run from age ips + SP up to age 100. Example: age 30 with
+                            int CYear = EntryAge + SP;
+                            // Payments run from age EntryAge + SP up to age 100. Example: age 30 with
                             // SP 8 gives CYear 38 and 63 payments.
                             int Cycle = 100 - (CYear - 1);
 
@@ -1741,8 +1741,8 @@ namespace CommonFunctions
                     break;
 
                 default:
-                    int PCount = Plan == "153" || Plan == "164" || Plan == "177" || Plan == "190" ? 15 : 30;
-                    ShouldIExecute = CalcualtionDate >= NextPremiumDate.AddDays(PCount);
+                    int GraceDays = Plan == "153" || Plan == "164" || Plan == "177" || Plan == "190" ? 15 : 30;
+                    ShouldIExecute = CalcualtionDate >= NextPremiumDate.AddDays(GraceDays);
                     break;
             }
 
@@ -1805,9 +1805,9 @@ namespace CommonFunctions
                 else if (DateTime.TryParseExact(IOcr.PolicyCom, "dd'/'MM'/'yyyy",
                     System.Globalization.CultureInfo.InvariantCulture, DateTimeStyles.None, out CalendarDate))
                     CalendarDate = DateTime.ParseExact(CalendarDate.ToString("dd'/'MM'/'yyyy"), "dd'/'MM'/'yyyy", CultureInfo.InvariantCulture).Date;
-                DateTime CommDate = CalculatePremiumEndDate(CalendarDate, (int)PolicyPayingTerm, PolicyMode);
+                DateTime LastPremiumDate = CalculatePremiumEndDate(CalendarDate, (int)PolicyPayingTerm, PolicyMode);
                 // A next due date after the last premium date means no instalment is outstanding.
-                if (NextDue > CommDate)
+                if (NextDue > LastPremiumDate)
                 {
                     IsError = true;
                     ExceptionMessage = "All Premium Of This Policy Has Already Been Paid.";
@@ -1816,7 +1816,7 @@ namespace CommonFunctions
                     return;
                 }
 
-                IOcr.PremiumEndDate = CommDate.ToString("yyyy'-'MM'-'dd");
+                IOcr.PremiumEndDate = LastPremiumDate.ToString("yyyy'-'MM'-'dd");
 
                 string GSTRate = IHelper.GoodsAndServiceTax(PolicyPlan);
                 double TotalPremiumDue = 0;
@@ -1833,7 +1833,7 @@ namespace CommonFunctions
                 DateTime NextPremiumDate = CalendarDate.AddYears(1);
                 string PremiumsType = "";
                 double PolicyPremium = IOcr.PolicyBasicPremium;
-                double LaspseTotalPremium = 0;
+                double LateFee = 0;
                 double LateFeeRebate = 0;
                 string PlanType = IHelper.PlanTypeName(IOcr.PolicyPlan);
 
@@ -1856,7 +1856,7 @@ namespace CommonFunctions
 
                 if (ShouldProceedToCalcualteRevival(PolicyPlan, PolicyMode, NextDue, RevivalDate))
                 {
-                    RevivalDate = RevivalDate > CommDate ? CommDate : RevivalDate;
+                    RevivalDate = RevivalDate > LastPremiumDate ? LastPremiumDate : RevivalDate;
                     // Each overdue instalment is counted up to the calculation date, capped at the
                     // last premium date. Instalments in the first policy year are marked '1' and
                     // later ones '2', so the right tax rate can be applied.
@@ -1900,7 +1900,7 @@ namespace CommonFunctions
                     TotPaid = InstallmentDue;
                     // The late fee is the interest part only: the compounded total minus the plain
                     // premiums.
-                    LaspseTotalPremium = Math.Round(TotalPremiumDue - (PolicyPremium * InstallmentDue), 0);
+                    LateFee = Math.Round(TotalPremiumDue - (PolicyPremium * InstallmentDue), 0);
                     if (IOcr.OptRevivalCampaignBenefit)
                     {
                         RevivalCampaign RevivalCampaign = IHelper.GetRevivalCampaign(IOcr.PolicyPlan, PolicyPremium * InstallmentDue, IOcr.RevivalCampaignDateVerificationRequired);
@@ -1924,10 +1924,10 @@ namespace CommonFunctions
                                             {
                                                 // RebatePercentage is a percentage, and the rebate
                                                 // is capped at MaxRebateAmount.
-                                                LateFeeRebate = LaspseTotalPremium * ((RevivalCampaign.RebatePercentage / 100));
+                                                LateFeeRebate = LateFee * ((RevivalCampaign.RebatePercentage / 100));
                                                 if (LateFeeRebate > RevivalCampaign.MaxRebateAmount)
                                                     LateFeeRebate = RevivalCampaign.MaxRebateAmount;
-                                                LaspseTotalPremium -= LateFeeRebate;
+                                                LateFee -= LateFeeRebate;
                                             }
                                         }
                                     }
@@ -1942,10 +1942,10 @@ namespace CommonFunctions
                                     DateTime CurrentDate = DateTime.Today.Date;
                                     if (CurrentDate < DueDate.AddYears(5))// 5 Years
                                     {
-                                        LateFeeRebate = LaspseTotalPremium * ((RevivalCampaign.RebatePercentage / 100));
+                                        LateFeeRebate = LateFee * ((RevivalCampaign.RebatePercentage / 100));
                                         if (LateFeeRebate > RevivalCampaign.MaxRebateAmount)
                                             LateFeeRebate = RevivalCampaign.MaxRebateAmount;
-                                        LaspseTotalPremium -= LateFeeRebate;
+                                        LateFee -= LateFeeRebate;
                                     }
                                 }
                             }
@@ -1953,7 +1953,7 @@ namespace CommonFunctions
                     }
 
                     // Adds 18% to the late fee after any rebate. Example: 1000 becomes 1180.
-                    LaspseTotalPremium = Math.Round(LaspseTotalPremium + (LaspseTotalPremium * 18) / 100, 0);
+                    LateFee = Math.Round(LateFee + (LateFee * 18) / 100, 0);
 
                     if (!string.IsNullOrEmpty(GSTRate))
                     {
@@ -1966,10 +1966,10 @@ namespace CommonFunctions
                                 TotalPremium = TotalPremium + PolicyPremium + PolicyPremium * Convert.ToDouble(GSTRates[1]) / 100;
                         }
 
-                        TotalPremium = Math.Round(TotalPremium + LaspseTotalPremium, 0);
+                        TotalPremium = Math.Round(TotalPremium + LateFee, 0);
                     }
                     else
-                        TotalPremium = Math.Round(LaspseTotalPremium + PolicyPremium * TotPaid, 0);
+                        TotalPremium = Math.Round(LateFee + PolicyPremium * TotPaid, 0);
 
                     PreviousLaps = Laps;
                     // Steps back to the last counted instalment. The loop below moves forward a
@@ -1992,7 +1992,7 @@ namespace CommonFunctions
                 else
                 {
                     TotPaid = 1;
-                    LaspseTotalPremium = 0;
+                    LateFee = 0;
 
                     if (!string.IsNullOrEmpty(GSTRate))
                     {
@@ -2034,7 +2034,7 @@ namespace CommonFunctions
                 }
 
                 ResultIntent = new Intent();
-                ResultIntent.PutExtra("LateFee", LaspseTotalPremium.ToString());
+                ResultIntent.PutExtra("LateFee", LateFee.ToString());
                 ResultIntent.PutExtra("DiscountInLateFee", Math.Round(LateFeeRebate).ToString());
                 // ValidTills is the first day past the quote, so the day before it is reported.
                 ResultIntent.PutExtra("ValidUpto", ValidTills.AddDays(-1).ToString("dd'-'MM'-'yyyy"));
@@ -2068,8 +2068,8 @@ namespace CommonFunctions
                        MinValue = 0,
                        CapValue = 0,
                        Duration = 0;
-                string Plan = "";
-                string Leap = "";
+                string BonusCategory = "";
+                string PremiumMonths = "";
 
                 PolicyData IOcr = IPolicyData;
                 int Xplan = Convert.ToInt32(IOcr.PolicyPlan);
@@ -2183,23 +2183,23 @@ namespace CommonFunctions
                     LAStr = "Not Applicable"
                 };
 
-                Plan = new CommonFunction.Resources.IBonusCategory().GetBonusCategory(IOcr.PolicyPlan);
-                if (!string.IsNullOrEmpty(Plan))
+                BonusCategory = new CommonFunction.Resources.IBonusCategory().GetBonusCategory(IOcr.PolicyPlan);
+                if (!string.IsNullOrEmpty(BonusCategory))
                 {
                     YearsValue = CalendarDate.Year;
-                    MinValue = IHelper.MinYearInBonus(Plan);
+                    MinValue = IHelper.MinYearInBonus(BonusCategory);
                     // Policies that start before the plan's first bonus year get no bonus; the
                     // maturity amount becomes 0.
                     if (YearsValue >= MinValue)
                     {
-                        Rate1 = IHelper.GetNewBonusRate(CalendarDate, Plan,
+                        Rate1 = IHelper.GetNewBonusRate(CalendarDate, BonusCategory,
                                     Xplan == 149 ? PolicyPT : PolicyTerm, PolicySum);
-                        MinValue = IHelper.MaxYearInBonus(Plan);
-                        if (Plan == "WL" && Age != 0)
+                        MinValue = IHelper.MaxYearInBonus(BonusCategory);
+                        if (BonusCategory == "WL" && Age != 0)
                             Duration = 80 - Age;
-                        else if (Plan == "WL" && Age == 0)
+                        else if (BonusCategory == "WL" && Age == 0)
                             Duration = PolicyTerm;
-                        else if (Plan == "JR")
+                        else if (BonusCategory == "JR")
                         {
                             if (Xplan == 149)
                                 Duration = PolicyPT;
@@ -2230,7 +2230,7 @@ namespace CommonFunctions
 
                         if (CapValue != 0)
                         {
-                            Rate2 = IHelper.GetCurrentNewBonusRate(MinValue, Plan,
+                            Rate2 = IHelper.GetCurrentNewBonusRate(MinValue, BonusCategory,
                                         Xplan == 149 ? PolicyPT : PolicyTerm, PolicySum);
                         }
 
@@ -2394,7 +2394,7 @@ namespace CommonFunctions
                                     break;
                             }
 
-                            switch (Plan)
+                            switch (BonusCategory)
                             {
                                 case "EN":
                                     if (Xplan == 103)
@@ -3418,26 +3418,26 @@ namespace CommonFunctions
                     string Mod = FixPaymentMode(IOcr.PolicyMode);
                     // Months to the last premium: 12 × paying term minus one mode interval.
                     // Example: 20 yearly gives 228.
-                    Leap = 12 * PolicyPT + "";
+                    PremiumMonths = 12 * PolicyPT + "";
                     switch (Mod)
                     {
                         case "Q":
-                            Leap = (Convert.ToDouble(Leap) - 3).ToString();
+                            PremiumMonths = (Convert.ToDouble(PremiumMonths) - 3).ToString();
                             break;
 
                         case "H":
-                            Leap = (Convert.ToDouble(Leap) - 6).ToString();
+                            PremiumMonths = (Convert.ToDouble(PremiumMonths) - 6).ToString();
                             break;
 
                         case "Y":
-                            Leap = (Convert.ToDouble(Leap) - 12).ToString();
+                            PremiumMonths = (Convert.ToDouble(PremiumMonths) - 12).ToString();
                             break;
 
                         default:
-                            Leap = (Convert.ToDouble(Leap) - 1).ToString();
+                            PremiumMonths = (Convert.ToDouble(PremiumMonths) - 1).ToString();
                             break;
                     }
-                    MaturityDate = CalendarDate.AddMonths(Convert.ToInt32(Leap));
+                    MaturityDate = CalendarDate.AddMonths(Convert.ToInt32(PremiumMonths));
                     IMaturity.PremiumEndDate = MaturityDate.ToString("yyyy'-'MM'-'dd");
                 }
                 ResultIntent = new Intent();
@@ -3609,7 +3609,7 @@ namespace CommonFunctions
                     string PlanTemp = IOcr.PolicyPlan;
                     // The listed plans need 2 full years of premium before any value; the others
                     // need 3.
-                    int m = PlanTemp == "914" ||
+                    int MinimumYears = PlanTemp == "914" ||
                                                         PlanTemp == "915" ||
                                                         PlanTemp == "916" ||
                                                         PlanTemp == "917" ||
@@ -3627,14 +3627,14 @@ namespace CommonFunctions
                                                         PlanTemp == "845" ||
                                                         PlanTemp == "871" ? 2 : 3;
 
-                    if (y < m && IOcr.PolicyMode != "S")
+                    if (y < MinimumYears && IOcr.PolicyMode != "S")
                     {
                         // With the retrieve flag set, the run continues so bonus figures can be
                         // returned, but loan and surrender are reported as 0.
                         if (!IOcr.RetrieveBonusInformationIfLoanOrSurrenderIsNotAvailable)
                         {
                             IsError = true;
-                            ExceptionMessage = "Premium Need To Be Paid For Atleast " + m.ToString() + " Year(s).";
+                            ExceptionMessage = "Premium Need To Be Paid For Atleast " + MinimumYears.ToString() + " Year(s).";
                             if (CalculationFailed != null)
                                 CalculationFailed.OnCalculationFailed(ExceptionMessage);
                             return;
@@ -3680,9 +3680,9 @@ namespace CommonFunctions
 
                 Diff IDiffValue = DateDifference(PolicyNextDue, CalendarDates);
                 Counts = IDiffValue.Years;
-                string Plan = new CommonFunction.Resources.IBonusCategory().GetBonusCategory(IOcr.PolicyPlan);
+                string BonusCategory = new CommonFunction.Resources.IBonusCategory().GetBonusCategory(IOcr.PolicyPlan);
 
-                bool Pattern;
+                bool IsBonusAccrued;
                 switch (IOcr.PolicyPlan)
                 {
                     case "101":
@@ -3690,7 +3690,7 @@ namespace CommonFunctions
                     case "109":
                     case "113":
                     case "159":
-                        Pattern = Counts >= 5;
+                        IsBonusAccrued = Counts >= 5;
                         break;
 
                     case "112":
@@ -3701,7 +3701,7 @@ namespace CommonFunctions
                     case "845":
                     case "871":
                     case "945":
-                        Pattern = true;
+                        IsBonusAccrued = true;
                         break;
 
                     case "3":
@@ -3714,33 +3714,33 @@ namespace CommonFunctions
                     case "105":
                     case "111":
                     case "150":
-                        Pattern = false;
+                        IsBonusAccrued = false;
                         break;
 
                     default:
-                        Pattern = Counts >= 3;
+                        IsBonusAccrued = Counts >= 3;
                         break;
                 }
 
                 if (ForCustomerService)
-                    Pattern = true;
+                    IsBonusAccrued = true;
 
-                if (!string.IsNullOrEmpty(Plan))
+                if (!string.IsNullOrEmpty(BonusCategory))
                 {
                     double YearsValue = ComDate.Year;
-                    double MinValue = IHelper.MinYearInBonus(Plan);
+                    double MinValue = IHelper.MinYearInBonus(BonusCategory);
                     if (YearsValue >= MinValue)
                     {
-                        if (Pattern)
+                        if (IsBonusAccrued)
                         {
-                            double Rate = IHelper.GetNewBonusRate(ComDate, Plan, PolicyTerm, PolicySum);
-                            double MaxValue = IHelper.MaxYearInBonus(Plan);
-                            double CurrentRate = IHelper.GetCurrentNewBonusRate(MaxValue, Plan, PolicyTerm, PolicySum);
+                            double Rate = IHelper.GetNewBonusRate(ComDate, BonusCategory, PolicyTerm, PolicySum);
+                            double MaxValue = IHelper.MaxYearInBonus(BonusCategory);
+                            double CurrentRate = IHelper.GetCurrentNewBonusRate(MaxValue, BonusCategory, PolicyTerm, PolicySum);
                             AccruedBonus = Math.Round(PolicySum / 1000 * Rate);
                             if (ComDate.Month >= 4)
-                                MaxValue = IHelper.MaxYearInBonusWithCondition(Plan, "BONUSAD");
+                                MaxValue = IHelper.MaxYearInBonusWithCondition(BonusCategory, "BONUSAD");
                             else
-                                MaxValue = IHelper.MaxYearInBonusWithCondition(Plan, "BONUSJM");
+                                MaxValue = IHelper.MaxYearInBonusWithCondition(BonusCategory, "BONUSJM");
 
                             // Interim bonus covers the part-year, or the years after the last
                             // declared bonus year.
@@ -3765,7 +3765,7 @@ namespace CommonFunctions
                             // declared after the paid-up date is subtracted.
                             if ((MaxValue - ComDate.Year + 1) > Counts)
                             {
-                                Rate = IHelper.GetNewBonusRate(PremiumPaid, Plan, PolicyTerm, PolicySum);
+                                Rate = IHelper.GetNewBonusRate(PremiumPaid, BonusCategory, PolicyTerm, PolicySum);
                                 AccruedBonus = Math.Round(AccruedBonus - ((PolicySum / 1000) * Rate));
                             }
                         }
@@ -3780,7 +3780,7 @@ namespace CommonFunctions
                 }
                 else
                 {
-                    if (Pattern)
+                    if (IsBonusAccrued)
                     {
                         double TempSum;
                         switch (IOcr.PolicyPlan)
@@ -4578,23 +4578,23 @@ namespace CommonFunctions
             try
             {
                 PolicyData IOcr = IPolicyData;
-                int IM;
+                int ModeMonths;
                 switch (IOcr.AnnuityMode)
                 {
                     case "Y":
-                        IM = 12;
+                        ModeMonths = 12;
                         break;
 
                     case "H":
-                        IM = 6;
+                        ModeMonths = 6;
                         break;
 
                     case "Q":
-                        IM = 3;
+                        ModeMonths = 3;
                         break;
 
                     default:
-                        IM = 1;
+                        ModeMonths = 1;
                         break;
                 }
                 // The date is accepted as either yyyy-MM-dd or dd/MM/yyyy. Any other format ends
@@ -4610,15 +4610,15 @@ namespace CommonFunctions
                         case "850":
                             // For deferred plans 850 and 858, the first annuity falls after the
                             // deferment term plus one mode interval.
-                            DocEndDate = DocDate.AddYears((int)IOcr.PolicyTerm).AddMonths(IM);
+                            DocEndDate = DocDate.AddYears((int)IOcr.PolicyTerm).AddMonths(ModeMonths);
                             break;
 
                         case "858":
-                            DocEndDate = DocDate.AddYears((int)IOcr.PolicyTerm).AddMonths(IM);
+                            DocEndDate = DocDate.AddYears((int)IOcr.PolicyTerm).AddMonths(ModeMonths);
                             break;
 
                         default:
-                            DocEndDate = DocDate.AddMonths(IM);
+                            DocEndDate = DocDate.AddMonths(ModeMonths);
                             break;
                     }
 
@@ -4674,14 +4674,14 @@ namespace CommonFunctions
 
                 double TP = 0;
                 double TotalSum = 0;
-                double Tp = 0;
-                double Temp = 0;
-                double PlusThree = 0;
-                double DSum = 0;
+                double FabRate = 0;
+                double LoyaltyAddition = 0;
+                double BonusRate = 0;
+                double FinalAdditionBonus = 0;
                 DateTime NextDue;
-                string Revival_Factor = new CommonFunction.Resources.IBonusCategory().GetBonusCategory(IOcr.PolicyPlan);
-                double MinValue = IHelper.MaxYearInBonus(Revival_Factor);
-                PlusThree = IHelper.GetCurrentNewBonusRate(MinValue, Revival_Factor, PolicyTerm, PolicySum);
+                string BonusCategory = new CommonFunction.Resources.IBonusCategory().GetBonusCategory(IOcr.PolicyPlan);
+                double LatestBonusYear = IHelper.MaxYearInBonus(BonusCategory);
+                BonusRate = IHelper.GetCurrentNewBonusRate(LatestBonusYear, BonusCategory, PolicyTerm, PolicySum);
                 if (DateTime.TryParseExact(IOcr.PolicyNextDue, "yyyy'-'MM'-'dd",
                     System.Globalization.CultureInfo.InvariantCulture, DateTimeStyles.None, out NextDue))
                     NextDue = DateTime.ParseExact(NextDue.ToString("dd'/'MM'/'yyyy"), "dd'/'MM'/'yyyy", CultureInfo.InvariantCulture).Date;
@@ -4708,11 +4708,11 @@ namespace CommonFunctions
                 {
                     case "41":
                         if (Age + PDifference >= 21)
-                            TotalSum = PlusThree * (Age + PDifference - 21) * (PolicySum / 1000);
+                            TotalSum = BonusRate * (Age + PDifference - 21) * (PolicySum / 1000);
                         else
                         {
                             PolicySum = IOcr.PolicyBasicPremium * PDifference;
-                            PlusThree = 0;
+                            BonusRate = 0;
                         }
                         break;
 
@@ -4720,24 +4720,24 @@ namespace CommonFunctions
                         if (PDifference == 16) break;
                         if (Age + PDifference >= 18)
                         {
-                            TotalSum = PlusThree * (Age + PDifference - 18) * (PolicySum / 1000);
+                            TotalSum = BonusRate * (Age + PDifference - 18) * (PolicySum / 1000);
                         }
                         else
                         {
                             PolicySum = IOcr.PolicyBasicPremium * PDifference;
-                            PlusThree = 0;
+                            BonusRate = 0;
                         }
                         break;
 
                     case "88":
-                        TotalSum = PlusThree * (PDifference) * (PolicySum / 1000);
+                        TotalSum = BonusRate * (PDifference) * (PolicySum / 1000);
                         PolicySum *= 2;
                         break;
 
                     case "106":
                     case "107":
                     case "108":
-                        TotalSum = PlusThree * (PDifference) * (PolicySum / 1000);
+                        TotalSum = BonusRate * (PDifference) * (PolicySum / 1000);
                         if (PDifference >= 5 && PDifference < 10)
                         {
                             PolicySum *= 1.5;
@@ -4765,11 +4765,11 @@ namespace CommonFunctions
                     case "190":
                     case "822":
                     case "823":
-                        PlusThree = 0;
+                        BonusRate = 0;
                         break;
 
                     case "90":
-                        PlusThree = 0;
+                        BonusRate = 0;
                         PolicySum = 0;
                         break;
 
@@ -4789,7 +4789,7 @@ namespace CommonFunctions
                         break;
 
                     case "133":
-                        TotalSum = PlusThree * (PDifference) * (PolicySum / 1000);
+                        TotalSum = BonusRate * (PDifference) * (PolicySum / 1000);
                         PolicySum *= 3;
                         break;
 
@@ -4801,16 +4801,16 @@ namespace CommonFunctions
                         if (IOcr.PolicyPlan == "149")
                         {
                             if (PDifference > PolicyPT)
-                                PlusThree = 0;
+                                BonusRate = 0;
                             if (Age + PDifference > 70)
                                 IOcr.DABSumAssured = 0;
                             if (PDifference > PolicyPT)
-                                DSum = 0;
+                                FinalAdditionBonus = 0;
                             else
                             {
-                                Tp = IHelper.GetFabRate(IOcr.PolicyPlan,
+                                FabRate = IHelper.GetFabRate(IOcr.PolicyPlan,
                                             PolicyPT, PolicySum);
-                                DSum = Math.Round((PolicySum / 1000) * Tp);
+                                FinalAdditionBonus = Math.Round((PolicySum / 1000) * FabRate);
                             }
                         }
                         break;
@@ -4818,16 +4818,16 @@ namespace CommonFunctions
                     case "815":
                     case "915":
                         if (PDifference > PolicyPT)
-                            PlusThree = 0;
+                            BonusRate = 0;
                         if (Age + PDifference > 70)
                             IOcr.DABSumAssured = 0;
                         if (PDifference > PolicyPT)
-                            DSum = 0;
+                            FinalAdditionBonus = 0;
                         else
                         {
-                            Tp = IHelper.GetFabRate(IOcr.PolicyPlan,
+                            FabRate = IHelper.GetFabRate(IOcr.PolicyPlan,
                                         PolicyPT, PolicySum);
-                            DSum = Math.Round((PolicySum / 1000) * Tp);
+                            FinalAdditionBonus = Math.Round((PolicySum / 1000) * FabRate);
                         }
                         break;
 
@@ -4839,16 +4839,16 @@ namespace CommonFunctions
                         TP = PolicyPT == 1 ? 10 : PolicyPT;
                         if (Age <= 12 && (PDifference < ((Age + 2 <= 7 ? 7 - Age : 2))))
                         {
-                            PlusThree = 0;
+                            BonusRate = 0;
                             PolicySum = PolicyMode == "S" ? IOcr.PolicyBasicPremium : (IOcr.PolicyBasicPremium * PDifference);
                         }
                         if (IOcr.PolicyPlan == "178")
                         {
                             if (PDifference > TP)
                             {
-                                PlusThree = 0;
+                                BonusRate = 0;
                                 IOcr.DABSumAssured = 0;
-                                Temp = IHelper.CalcLoyality(PDifference - PolicyPT,
+                                LoyaltyAddition = IHelper.CalcLoyality(PDifference - PolicyPT,
                                             PolicySum, 178);
                             }
                         }
@@ -4861,21 +4861,21 @@ namespace CommonFunctions
                     case "143":
                     case "158":
                     case "166":
-                        PlusThree = 0;
+                        BonusRate = 0;
                         PolicySum = 3 * PolicySum;
                         break;
 
                     case "162":
                         if (PDifference < 5)
-                            PlusThree = 50;
+                            BonusRate = 50;
                         break;
 
                     case "165":
                         double SAA = Convert.ToDouble(IHelper.DFirst("SUMFACTOR", "SUR165", "TERM = '" + PDifference.ToString() + "' AND AGE = '" + Age + "'"));
                         double BAA = PolicySum / 250;
                         PolicySum = ((BAA) / 100) * SAA;
-                        Temp = IHelper.CalcLoyality(PolicyTerm, PolicySum, 165, BAA * 12);
-                        PlusThree = PDifference < 9 ? 0 : PlusThree;
+                        LoyaltyAddition = IHelper.CalcLoyality(PolicyTerm, PolicySum, 165, BAA * 12);
+                        BonusRate = PDifference < 9 ? 0 : BonusRate;
                         break;
 
                     case "167":
@@ -4888,24 +4888,24 @@ namespace CommonFunctions
                         }
                         else
                         {
-                            TotalSum = (250 * (PolicySum / 1000)) + (PlusThree * (PDifference - 5) * (PolicySum / 1000));
+                            TotalSum = (250 * (PolicySum / 1000)) + (BonusRate * (PDifference - 5) * (PolicySum / 1000));
                         }
                         break;
 
                     case "171":
-                        PlusThree = PolicyTerm == 5 ? 50 : 55;
+                        BonusRate = PolicyTerm == 5 ? 50 : 55;
                         for (int Index = 1; Index <= PDifference; Index++)
                         {
-                            // Sum assured compounds each year by PlusThree per thousand, rounded
+                            // Sum assured compounds each year by BonusRate per thousand, rounded
                             // to whole units.
-                            PolicySum = Math.Round(PolicySum + PlusThree * (PolicySum / 1000), 0);
+                            PolicySum = Math.Round(PolicySum + BonusRate * (PolicySum / 1000), 0);
                         }
-                        TotalSum = Math.Round((PlusThree) * (PolicySum / 1000), 0);
+                        TotalSum = Math.Round((BonusRate) * (PolicySum / 1000), 0);
                         break;
                     case "179":
                         if (PDifference >= PolicyPT)
                         {
-                            PlusThree = 0;
+                            BonusRate = 0;
                             PolicySum = PolicySum / 2;
                         }
 
@@ -4921,35 +4921,35 @@ namespace CommonFunctions
                             }
 
                             PolicySum = Math.Round(PremiumSum, 0);
-                            PlusThree = 0;
+                            BonusRate = 0;
                         }
                         if (IOcr.PolicyPlan == "184" && PDifference >= PolicyTerm - 6 - 5)
-                            PlusThree = 0;
+                            BonusRate = 0;
                         else if (IOcr.PolicyPlan == "185" && PDifference >= PolicyTerm - 6)
-                            PlusThree = 0;
+                            BonusRate = 0;
 
                         if (PDifference > 13 && PDifference < (PolicyTerm - 6))
                         {
-                            Tp = IHelper.GetFabRate(IOcr.PolicyPlan,
+                            FabRate = IHelper.GetFabRate(IOcr.PolicyPlan,
                                         PolicyTerm, PolicySum);
-                            DSum = Math.Round((PolicySum / 1000) * Tp);
+                            FinalAdditionBonus = Math.Round((PolicySum / 1000) * FabRate);
                         }
                         break;
 
                     case "196":
-                        PlusThree = (PolicyTerm == 9 ? 65 : 70);
+                        BonusRate = (PolicyTerm == 9 ? 65 : 70);
                         break;
 
                     case "809":
-                        PlusThree = 0;
-                        DSum = 0;
+                        BonusRate = 0;
+                        FinalAdditionBonus = 0;
                         break;
 
                     case "817":
                     case "917":
                         if (PDifference < (Age + 2 <= 8 ? 2 : 8 - Age))
                         {
-                            PlusThree = 0;
+                            BonusRate = 0;
                             PolicySum = Math.Round(IOcr.PolicyBasicPremium, 0);
                         }
                         break;
@@ -4973,12 +4973,12 @@ namespace CommonFunctions
                     case "945":
                         if (PDifference > PolicyPT)
                         {
-                            TotalSum = PlusThree * (PolicyPT) * (PolicySum / 1000);
-                            Temp = IHelper.CalcLoyality(PolicyTerm, PolicySum,
+                            TotalSum = BonusRate * (PolicyPT) * (PolicySum / 1000);
+                            LoyaltyAddition = IHelper.CalcLoyality(PolicyTerm, PolicySum,
                                         Convert.ToInt32(IOcr.PolicyPlan));
                         }
                         else
-                            TotalSum = PlusThree * (PDifference) * (PolicySum / 1000);
+                            TotalSum = BonusRate * (PDifference) * (PolicySum / 1000);
 
                         TP = (Age + 2 <= 8 ? 2 : 8 - Age);
                         if (PDifference < TP)
@@ -4987,10 +4987,10 @@ namespace CommonFunctions
                             PolicySum = IOcr.PolicyBasicPremium * PDifference;
                         }
 
-                        Tp = IHelper.GetFabRate(IOcr.PolicyPlan,
+                        FabRate = IHelper.GetFabRate(IOcr.PolicyPlan,
                                     PolicyTerm,
                                     PolicySum);
-                        DSum = Math.Round((PolicySum / 1000) * Tp);
+                        FinalAdditionBonus = Math.Round((PolicySum / 1000) * FabRate);
                         break;
 
                     case "853":
@@ -5082,19 +5082,19 @@ namespace CommonFunctions
                         break;
 
                     default:
-                        TotalSum = PlusThree * (PDifference) * (PolicySum / 1000);
-                        Tp = IHelper.GetFabRate(IOcr.PolicyPlan,
+                        TotalSum = BonusRate * (PDifference) * (PolicySum / 1000);
+                        FabRate = IHelper.GetFabRate(IOcr.PolicyPlan,
                             PolicyTerm,
                             PolicySum);
-                        DSum = Math.Round((PolicySum / 1000) * Tp);
+                        FinalAdditionBonus = Math.Round((PolicySum / 1000) * FabRate);
                         break;
                 }
 
                 ResultIntent = new Intent();
                 ResultIntent.PutExtra("BasicAmount", PolicySum.ToString());
                 ResultIntent.PutExtra("TotalBonus", TotalSum.ToString());
-                ResultIntent.PutExtra("FinalAdditionBonus", DSum.ToString());
-                ResultIntent.PutExtra("LoyaltyAddition", Temp.ToString());
+                ResultIntent.PutExtra("FinalAdditionBonus", FinalAdditionBonus.ToString());
+                ResultIntent.PutExtra("LoyaltyAddition", LoyaltyAddition.ToString());
                 if (CalcualtionSuccess != null)
                     CalcualtionSuccess.OnCalcualtionSuccess(ICalculationType, ResultIntent);
             }
@@ -5183,19 +5183,19 @@ namespace CommonFunctions
             {
                 DateTime IStart = DateTime.ParseExact(Date1, "dd'/'MM'/'yyyy", null);
                 DateTime IEnd = DateTime.ParseExact(Date2, "dd'/'MM'/'yyyy", null);
-                long TicksK = 0;
-                long lngM = 0;
+                long YearCount = 0;
+                long MonthCount = 0;
                 var DtEnd = IEnd;
 
                 //---------------判断年份
                 while (DtEnd <= IStart)
                 {
                     DtEnd = DtEnd.AddYears(1);
-                    TicksK = TicksK + 1;
+                    YearCount = YearCount + 1;
                 }
                 // The loop overshoots by one, so one is subtracted. Example: 2010-05-01 to
                 // 2023-04-30 gives 12.
-                IDiff.Years = (TicksK - 1);
+                IDiff.Years = (YearCount - 1);
                 IEnd = IEnd.AddYears((int)IDiff.Years);
 
                 DtEnd = IEnd;
@@ -5205,21 +5205,21 @@ namespace CommonFunctions
                 while (DtEnd <= IStart)
                 {
                     DtEnd = DtEnd.AddMonths(1);
-                    lngM = lngM + 1;
+                    MonthCount = MonthCount + 1;
                 }
-                IDiff.Months = (lngM - 1);
+                IDiff.Months = (MonthCount - 1);
                 IEnd = IEnd.AddMonths((int)IDiff.Months);
 
                 DtEnd = IEnd;
 
                 //--------------判断天数
-                long lngR = 0;
+                long DayCount = 0;
                 while (DtEnd <= IStart)
                 {
                     DtEnd = DtEnd.AddDays(1);
-                    lngR = lngR + 1;
+                    DayCount = DayCount + 1;
                 }
-                IDiff.Days = (lngR - 1);
+                IDiff.Days = (DayCount - 1);
 
                 return IDiff;
             }
