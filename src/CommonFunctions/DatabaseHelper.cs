@@ -95,10 +95,10 @@ namespace CommonFunctions
             c.MoveToFirst();
             if (c.Count > 0)
             {
-                string MinYear = c.GetString(0);
-                if (!string.IsNullOrEmpty(MinYear))
+                string MaxYear = c.GetString(0);
+                if (!string.IsNullOrEmpty(MaxYear))
                 {
-                    Ret = Convert.ToDouble(MinYear);
+                    Ret = Convert.ToDouble(MaxYear);
                 }
             }
             c.Close();
@@ -115,10 +115,10 @@ namespace CommonFunctions
             c.MoveToFirst();
             if (c.Count > 0)
             {
-                string MinYear = c.GetString(0);
-                if (!string.IsNullOrEmpty(MinYear))
+                string MaxYear = c.GetString(0);
+                if (!string.IsNullOrEmpty(MaxYear))
                 {
-                    Ret = Convert.ToDouble(MinYear);
+                    Ret = Convert.ToDouble(MaxYear);
                 }
             }
             c.Close();
@@ -147,11 +147,11 @@ namespace CommonFunctions
             {
                 while (!c.IsAfterLast)
                 {
-                    if (Double.TryParse(c.GetString(c.GetColumnIndex("FromSA")), out double z))
+                    if (Double.TryParse(c.GetString(c.GetColumnIndex("FromSA")), out double FromSum))
                     {
-                        if (Double.TryParse(c.GetString(c.GetColumnIndex("ToSA")), out double a))
+                        if (Double.TryParse(c.GetString(c.GetColumnIndex("ToSA")), out double ToSum))
                         {
-                            if (InRange(Sum, a, z))
+                            if (InRange(Sum, ToSum, FromSum))
                             {
                                 // A commencement month of April or later reads the BonusAD column,
                                 // and January to March reads BonusJM. The choice depends on the
@@ -212,11 +212,11 @@ namespace CommonFunctions
             {
                 while (!c.IsAfterLast)
                 {
-                    if (Double.TryParse(c.GetString(c.GetColumnIndex("FromSA")), out double z))
+                    if (Double.TryParse(c.GetString(c.GetColumnIndex("FromSA")), out double FromSum))
                     {
-                        if (Double.TryParse(c.GetString(c.GetColumnIndex("ToSA")), out double a))
+                        if (Double.TryParse(c.GetString(c.GetColumnIndex("ToSA")), out double ToSum))
                         {
-                            if (InRange(Sum, a, z))
+                            if (InRange(Sum, ToSum, FromSum))
                             {
                                 Ret = c.GetDouble(c.GetColumnIndex("BonusJM"));
                                 break;
@@ -1295,11 +1295,11 @@ namespace CommonFunctions
                     {
                         while (!d.IsAfterLast)
                         {
-                            if (Double.TryParse(d.GetString(d.GetColumnIndex("FROMYEAR")), out double temp1))
+                            if (Double.TryParse(d.GetString(d.GetColumnIndex("FROMYEAR")), out double FromYear))
                             {
-                                if (Double.TryParse(d.GetString(d.GetColumnIndex("TOYEAR")), out double temp2))
+                                if (Double.TryParse(d.GetString(d.GetColumnIndex("TOYEAR")), out double ToYear))
                                 {
-                                    if (InRange(Year, temp2, temp1))
+                                    if (InRange(Year, ToYear, FromYear))
                                     {
                                         // A RATEPERTHOSANDS value that does not parse sets
                                         // LoyaltyRate to 0, and the loop still stops at this row.
@@ -1323,17 +1323,17 @@ namespace CommonFunctions
                         d.MoveToFirst();
                         while (!d.IsAfterLast)
                         {
-                            if (Double.TryParse(d.GetString(d.GetColumnIndex("FROMTERM")), out double tempTerm))
+                            if (Double.TryParse(d.GetString(d.GetColumnIndex("FROMTERM")), out double FromTerm))
                             {
-                                if (Double.TryParse(d.GetString(d.GetColumnIndex("TOTERM")), out double tempTerm1))
+                                if (Double.TryParse(d.GetString(d.GetColumnIndex("TOTERM")), out double ToTerm))
                                 {
-                                    if (InRange(Term, tempTerm1, tempTerm))
+                                    if (InRange(Term, ToTerm, FromTerm))
                                     {
-                                        if (Double.TryParse(d.GetString(d.GetColumnIndex("FROMYEAR")), out double temp1))
+                                        if (Double.TryParse(d.GetString(d.GetColumnIndex("FROMYEAR")), out double FromYear))
                                         {
-                                            if (Double.TryParse(d.GetString(d.GetColumnIndex("TOYEAR")), out double temp2))
+                                            if (Double.TryParse(d.GetString(d.GetColumnIndex("TOYEAR")), out double ToYear))
                                             {
-                                                if (InRange(Year, temp2, temp1))
+                                                if (InRange(Year, ToYear, FromYear))
                                                 {
                                                     if (Double.TryParse(d.GetString(d.GetColumnIndex("RATEPERTHOSANDS")), out LoyaltyRate))
                                                     {
@@ -1376,11 +1376,11 @@ namespace CommonFunctions
                         d.MoveToFirst();
                         while (!d.IsAfterLast)
                         {
-                            if (Double.TryParse(d.GetString(d.GetColumnIndex("FROMTERM")), out double tempTerm))
+                            if (Double.TryParse(d.GetString(d.GetColumnIndex("FROMTERM")), out double FromTerm))
                             {
-                                if (Double.TryParse(d.GetString(d.GetColumnIndex("TOTERM")), out double tempTerm1))
+                                if (Double.TryParse(d.GetString(d.GetColumnIndex("TOTERM")), out double ToTerm))
                                 {
-                                    if (InRange(Term, tempTerm1, tempTerm))
+                                    if (InRange(Term, ToTerm, FromTerm))
                                     {
                                         if (Double.TryParse(d.GetString(d.GetColumnIndex("RATEPERTHOSANDS")), out LoyaltyRate1))
                                         {
@@ -1438,12 +1438,12 @@ namespace CommonFunctions
             if (c.Count > 0)
             {
 
-                string str1 = c.GetString(0);
-                string str2 = c.GetString(1);
+                string SbYear = c.GetString(0);
+                string SbBenefit = c.GetString(1);
 
-                if (!string.IsNullOrEmpty(str1))
+                if (!string.IsNullOrEmpty(SbYear))
                 {
-                    string[] temp = str1.Split('|');
+                    string[] temp = SbYear.Split('|');
                     int[] array = new int[temp.Length];
                     for (int i = 0; i < temp.Length; i++)
                     {
@@ -1454,9 +1454,9 @@ namespace CommonFunctions
                     Ret[0] = array;
                 }
 
-                if (!string.IsNullOrEmpty(str2))
+                if (!string.IsNullOrEmpty(SbBenefit))
                 {
-                    string[] temp = str2.Split('|');
+                    string[] temp = SbBenefit.Split('|');
                     int[] array = new int[temp.Length];
                     for (int i = 0; i < temp.Length; i++)
                     {
@@ -1486,7 +1486,7 @@ namespace CommonFunctions
             return Ret.Equals("TRUE");
         }
 
-        public double ReadCommissionTable(string PlanNo, string RetrunVal)
+        public double ReadCommissionTable(string PlanNo, string Column)
         {
             double Ret = 0;
             SqldbQuery = "SELECT * FROM COMMRATE WHERE PLAN = ?";
@@ -1494,7 +1494,7 @@ namespace CommonFunctions
             c.MoveToLast();
             if (c.Count > 0)
             {
-                Ret = Convert.ToDouble(c.GetString(c.GetColumnIndex(RetrunVal)));
+                Ret = Convert.ToDouble(c.GetString(c.GetColumnIndex(Column)));
             }
             c.Close();
             return Ret;
