@@ -2828,8 +2828,8 @@ namespace CommonFunctions
                                 return;
                             }
                             IMaturity.GA = IHelper.CalcGuarnteedSum(PolicyTerm, Age, Xplan, PolicySum);
-                            // Reads the MonthlyPremium property of the helper, which this class
-                            // never sets.
+                            // Reads the helper's MonthlyPremium, which the CalcGuarnteedSum call
+                            // above sets when a rate row matches.
                             IMaturity.LA = IHelper.CalcLoyality(PolicyTerm, IMaturity.GA, Xplan, IHelper.MonthlyPremium * 12);
                             IMaturity.MatAmount = IMaturity.GA + IMaturity.LA;
                             break;
