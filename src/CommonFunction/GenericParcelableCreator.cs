@@ -10,14 +10,14 @@ namespace CommonFunction
     public class GenericParcelableCreator<T> : Java.Lang.Object, IParcelableCreator
                                            where T : Java.Lang.Object, new()
     {
-        readonly Func<Parcel, T> CreateFunctions;
+        readonly Func<Parcel, T> ICreateFromParcel;
         public GenericParcelableCreator(Func<Parcel, T> createFromParcelFunc)
         {
-            CreateFunctions = createFromParcelFunc;
+            ICreateFromParcel = createFromParcelFunc;
         }
         public Java.Lang.Object CreateFromParcel(Parcel parcel)
         {
-            return CreateFunctions(parcel);
+            return ICreateFromParcel(parcel);
         }
 
         /// <summary>
