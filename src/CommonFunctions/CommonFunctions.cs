@@ -407,17 +407,17 @@ namespace CommonFunctions
 
         private double CalculateHalfYearlyPremium(int NumberOfMonths, double BasicPremiumAmount, double FirstYearTax, double SecondYearTax)
         {
-            int NumberOfpayments = 2; //--- No Of Payments
+            int PaymentsPerYear = 2;
             double Total = 0;
-            // Despite the name, this is the count of half-yearly payments. The first 2 carry the
-            // first-year tax and the rest carry the second-year tax.
-            int NumberOfYears = NumberOfMonths / 6; //--- No Of Payments
+            // Count of half-yearly payments. The first 2 carry the first-year tax and the rest
+            // carry the second-year tax.
+            int NumberOfPayments = NumberOfMonths / 6; //--- No Of Payments
 
-            for (int i = 0; i < NumberOfYears && i < NumberOfpayments; i++)
+            for (int i = 0; i < NumberOfPayments && i < PaymentsPerYear; i++)
             {
                 Total += (BasicPremiumAmount + BasicPremiumAmount * FirstYearTax / 100);
             }
-            for (int i = NumberOfpayments; i < NumberOfYears; i++)
+            for (int i = PaymentsPerYear; i < NumberOfPayments; i++)
             {
                 Total += (BasicPremiumAmount + BasicPremiumAmount * SecondYearTax / 100);
             }
@@ -426,17 +426,17 @@ namespace CommonFunctions
 
         private double CalculateQuarterlyPremium(int NumberOfMonths, double BasicPremiumAmount, double FirstYearTax, double SecondYearTax)
         {
-            int NumberOfpayments = 4; //--- No Of Payments
+            int PaymentsPerYear = 4;
             double Total = 0;
             // Count of quarterly payments. The first 4 (one year) carry first-year tax. Example:
             // 10 months gives 3 payments, all at the first rate.
-            int NumberOfYears = NumberOfMonths / 3; //--- No Of Payments
+            int NumberOfPayments = NumberOfMonths / 3; //--- No Of Payments
 
-            for (int i = 0; i < NumberOfYears && i < NumberOfpayments; i++)
+            for (int i = 0; i < NumberOfPayments && i < PaymentsPerYear; i++)
             {
                 Total += (BasicPremiumAmount + BasicPremiumAmount * FirstYearTax / 100);
             }
-            for (int i = NumberOfpayments; i < NumberOfYears; i++)
+            for (int i = PaymentsPerYear; i < NumberOfPayments; i++)
             {
                 Total += (BasicPremiumAmount + BasicPremiumAmount * SecondYearTax / 100);
             }
@@ -874,13 +874,13 @@ namespace CommonFunctions
 
                     if (IOcr.SurvivalOption == 1)
                     {
-                        int SP = new CommonFunction.IncomeBenefitCalculator().GetIncomeBenefitStartYear((int)IOcr.PolicyPayingTerm);
-                        if (SP > 0)
+                        int StartYear = new CommonFunction.IncomeBenefitCalculator().GetIncomeBenefitStartYear((int)IOcr.PolicyPayingTerm);
+                        if (StartYear > 0)
                         {
-                            int CYear = EntryAge + SP;
-                            // Payments run from age EntryAge + SP up to age 100. Example: age 30 with
-                            // SP 8 gives CYear 38 and 63 payments.
-                            int Cycle = 100 - (CYear - 1);
+                            int StartAge = EntryAge + StartYear;
+                            // Payments run from age EntryAge + StartYear up to age 100. Example: age
+                            // 30 with StartYear 8 gives StartAge 38 and 63 payments.
+                            int Cycle = 100 - (StartAge - 1);
 
                             Terms = new int[Cycle];
                             DueDates = new DateTime[Cycle];
@@ -888,7 +888,7 @@ namespace CommonFunctions
                             for (int index = 0; index < Cycle; index++)
                             {
                                 Terms[index] = index + 1;
-                                DueDates[index] = CalendarDate.AddYears(SP + index);
+                                DueDates[index] = CalendarDate.AddYears(StartYear + index);
                                 SumAmounts[index] = Math.Round((PolicySum * 10) / 100);//10% Of Sum Assured
                             }
                         }
