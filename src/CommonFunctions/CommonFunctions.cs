@@ -879,7 +879,7 @@ namespace CommonFunctions
                         {
                             int StartAge = EntryAge + StartYear;
                             // Payments run from age EntryAge + StartYear up to age 100. Example: age
-                            // 30 with StartYear 8 gives StartAge 38 and 63 payments.
+                            // 30 with StartYear 11 gives StartAge 41 and 60 payments.
                             int Cycle = 100 - (StartAge - 1);
 
                             Terms = new int[Cycle];
